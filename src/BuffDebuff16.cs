@@ -1,0 +1,36 @@
+using UnityEngine;
+
+class BuffDebuff16 : BuffAddAttack {
+
+    private float addedRange;
+    /// <summary>
+    /// Adds attack range and attack percent for time seconds; End sends the matching Done messages.
+    /// </summary>
+    public BuffDebuff16(float range, float damage, float time)
+    {
+        lastedTime = time;
+        addedPercent = damage;
+        addedRange = range;
+    }
+    
+    public override void Start()
+    {
+        base.Start();
+        if (reciever != null)
+        {
+            reciever.SendMessage("AddRange",addedRange);
+            reciever.SendMessage("AddAttackPercent", addedPercent);
+        }
+    }
+
+    public override void End()
+    {
+        if (reciever != null)
+        {
+            reciever.SendMessage("AddRangeDone", addedRange);
+            reciever.SendMessage("AddAttackPercentDone", addedPercent);
+        }
+        base.End();
+    }
+
+}

@@ -1,0 +1,36 @@
+using UnityEngine;
+using Spine;
+
+public class MinBingControl2:MinBingControl
+{
+	private bool justDodge;
+
+	protected override void Start()
+    {
+        base.Start();
+        combat.AddDodgeCallBack(dodgeCb);
+        combat.AddHitCallBack(hitCb);
+    }
+
+    /// <summary>
+    /// A dodge adds 40 to both attack bounds until the soldier is next hit.
+    /// </summary>
+    private void dodgeCb(GameObject sender, GameObject attacker)
+    {
+        combat.AttackMax += 40;
+        combat.AttackMin += 40;
+        justDodge = true;
+    }
+
+    private void hitCb(GameObject sender)
+    {
+        // The flag prevents subtracting the bonus twice, so repeated dodges before a hit stack
+        // only if each is followed by a hit.
+        if (justDodge)
+        {
+            combat.AttackMax -= 40;
+            combat.AttackMin -= 40;
+            justDodge = false;
+        }
+    }
+}
