@@ -215,7 +215,7 @@ public class MinBingControl : Pathfinding2D, IPointerClickHandler
 					EnemyControl control = combat.TargetObject.GetComponent<EnemyControl>();
 					// Ground attackers are engaged wherever they stand; other enemies are met at a
 					// standing spot the enemy offers, offset by half this collider's width.
-					if (control.attackType == CharacterType.Ground)
+					if (control.attackType == AttackType.Ground)
 					{
 						if (combat.CheckCanAttack())
 						{
@@ -358,7 +358,7 @@ public class MinBingControl : Pathfinding2D, IPointerClickHandler
 				{
 					// characterType and attackType are treated as bit flags; any shared bit makes
 					// the enemy attackable.
-					if ((control.characterType & attackType) > 0)
+					if (((int) control.characterType & (int) attackType) > 0)
 					{
 						//非死人状态
 						if (go.GetComponent<Combat>().Health > 0)

@@ -1,0 +1,76 @@
+// Stand-in for DG.Tweening.ShortcutExtensions: the Transform shortcuts and DOKill.
+using UnityEngine;
+
+namespace DG.Tweening
+{
+    public static class ShortcutExtensions
+    {
+        public static Tweener DOMove(this Transform target, Vector3 endValue, float duration, bool snapping = false)
+        {
+            return new ValueTweener<Vector3>(target, () => target.position, v => target.position = v,
+                endValue, duration, (a, b, k) => Snap(a + (b - a) * k, snapping));
+        }
+
+        public static Tweener DOLocalMove(this Transform target, Vector3 endValue, float duration, bool snapping = false)
+        {
+            return new ValueTweener<Vector3>(target, () => target.localPosition, v => target.localPosition = v,
+                endValue, duration, (a, b, k) => Snap(a + (b - a) * k, snapping));
+        }
+
+        // Interpolates Euler angles: Fast takes the shorter way round each axis, FastBeyond360 the
+        // whole difference (so 360 is a full turn).
+        public static Tweener DORotate(this Transform target, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast)
+        {
+            return new ValueTweener<Vector3>(target, () => EulerOf(target.rotation),
+                v => target.rotation = Quaternion.Euler(v), endValue, duration, (a, b, k) =>
+                {
+                    Vector3 d = b - a;
+                    if (mode == RotateMode.Fast)
+                    {
+                        d = new Vector3(Wrap(d.x), Wrap(d.y), Wrap(d.z));
+                    }
+                    return a + d * k;
+                });
+        }
+
+        public static Tweener DOScale(this Transform target, float endValue, float duration)
+        {
+            return new ValueTweener<Vector3>(target, () => target.localScale, v => target.localScale = v,
+                new Vector3(endValue, endValue, endValue), duration, (a, b, k) => a + (b - a) * k);
+        }
+
+        public static int DOKill(this Component target, bool complete = false)
+        {
+            return DOTween.Kill(target, complete);
+        }
+
+        static float Wrap(float deg)
+        {
+            deg %= 360f;
+            if (deg > 180f)
+            {
+                deg -= 360f;
+            }
+            else if (deg < -180f)
+            {
+                deg += 360f;
+            }
+            return deg;
+        }
+
+        // Euler angles (degrees, Unity's z-x-y order) of a rotation, all three axes.
+        static Vector3 EulerOf(Quaternion q)
+        {
+            float sx = Mathf.Clamp(2f * (q.w * q.x - q.y * q.z), -1f, 1f);
+            float x = System.MathF.Asin(sx) * Mathf.Rad2Deg;
+            float y = Mathf.Atan2(2f * (q.w * q.y + q.x * q.z), 1f - 2f * (q.x * q.x + q.y * q.y)) * Mathf.Rad2Deg;
+            float z = Mathf.Atan2(2f * (q.w * q.z + q.x * q.y), 1f - 2f * (q.x * q.x + q.z * q.z)) * Mathf.Rad2Deg;
+            return new Vector3(x, y, z);
+        }
+
+        static Vector3 Snap(Vector3 v, bool snapping)
+        {
+            return snapping ? new Vector3(System.MathF.Round(v.x), System.MathF.Round(v.y), System.MathF.Round(v.z)) : v;
+        }
+    }
+}

@@ -1,0 +1,17 @@
+// Stand-in for UnityEngine.Debug and UnityEngine.Gizmos (editor drawing does nothing here).
+using System;
+
+namespace UnityEngine
+{
+    public static class Debug
+    {
+        public static void Log(object message) { Console.WriteLine(message); }
+        internal static void LogError(object message) { Console.Error.WriteLine(message); }
+    }
+
+    public static class Gizmos
+    {
+        public static Color color { get; set; } = Color.white;
+        public static void DrawSphere(Vector3 center, float radius) { }
+    }
+}

@@ -1,0 +1,17 @@
+// Stand-in for UnityEngine.Renderer, SpriteRenderer and MeshRenderer (draw state only).
+namespace UnityEngine
+{
+    public class Renderer : Component
+    {
+        public bool enabled { get; set; } = true;
+        public int sortingOrder { get; set; }
+    }
+
+    public sealed class SpriteRenderer : Renderer
+    {
+        public Sprite sprite { get; set; }
+        public Color color { get; set; } = Color.white;
+    }
+
+    public class MeshRenderer : Renderer { }
+}
