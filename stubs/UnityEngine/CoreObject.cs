@@ -48,7 +48,7 @@ namespace UnityEngine
         public static T FindObjectOfType<T>() where T : Object
         {
             foreach (GameObject go in Host.objects)
-                if (go.activeInHierarchy)
+                if (go.InScene && go.activeInHierarchy)
                     foreach (Component c in go.components)
                         if (c is T t) return t;
             return null;
@@ -273,10 +273,10 @@ namespace UnityEngine
         public void SendMessage(string methodName) { Host.SendMessage(this, methodName, null, false); }
         public void SendMessage(string methodName, object value) { Host.SendMessage(this, methodName, value, true); }
 
-        public static GameObject Find(string name) { return Host.objects.FirstOrDefault(g => g.activeInHierarchy && g.name == name); }
-        public static GameObject FindWithTag(string tag) { return Host.objects.FirstOrDefault(g => g.activeInHierarchy && g.tag == tag); }
+        public static GameObject Find(string name) { return Host.objects.FirstOrDefault(g => g.InScene && g.activeInHierarchy && g.name == name); }
+        public static GameObject FindWithTag(string tag) { return Host.objects.FirstOrDefault(g => g.InScene && g.activeInHierarchy && g.tag == tag); }
         public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
-        public static GameObject[] FindGameObjectsWithTag(string tag) { return Host.objects.Where(g => g.activeInHierarchy && g.tag == tag).ToArray(); }
+        public static GameObject[] FindGameObjectsWithTag(string tag) { return Host.objects.Where(g => g.InScene && g.activeInHierarchy && g.tag == tag).ToArray(); }
     }
 
     public class YieldInstruction { }

@@ -40,6 +40,7 @@ namespace UnityEngine
             Screen.width = 1280; Screen.height = 720;
             SceneManager.Reset();
             PlayerPrefs.DeleteAll();
+            Random.InitState(0);
             OnReset?.Invoke();
         }
 
