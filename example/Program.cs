@@ -9,6 +9,7 @@ public static class Program
 {
     public static void Main()
     {
+        Host.Reset(); // a new world and save, with a fixed random seed, so every run plays the same battle
         BattleHost.Battle battle = BattleHost.Build();
         FightScene fight = battle.Fight;
         int second = (int)Math.Round(1 / BattleHost.Dt);
