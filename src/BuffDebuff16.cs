@@ -19,7 +19,6 @@ class BuffDebuff16 : BuffAddAttack {
         if (reciever != null)
         {
             reciever.SendMessage("AddRange",addedRange);
-            reciever.SendMessage("AddAttackPercent", addedPercent);
         }
     }
 
@@ -28,7 +27,6 @@ class BuffDebuff16 : BuffAddAttack {
         if (reciever != null)
         {
             reciever.SendMessage("AddRangeDone", addedRange);
-            reciever.SendMessage("AddAttackPercentDone", addedPercent);
         }
         base.End();
     }

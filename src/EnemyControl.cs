@@ -377,7 +377,6 @@ public class EnemyControl : MonoBehaviour, ISlowDown, IFrozen, IDotDamage, IChan
             //一定概率爆钻石
             if (Random.value <= diamondChance)
             {
-                Global.Instance().Gems += diamond;
                 levelManager.collectedGems += diamond;
 
                 // The effect is placed in screen coordinates because it is parented to the UI

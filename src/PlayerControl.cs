@@ -767,8 +767,8 @@ public class PlayerControl : Pathfinding2D, IDotDamage, ITrap, IStun
 		{
 			return;
 		}
-		// Trap raises controlCounter but TrapDone does not lower it, and TrapDone restores
-		// lastState without checking the counter.
+		// Trap raises controlCounter and TrapDone lowers it, but TrapDone restores lastState
+		// without checking the counter.
 		controlCounter++;
 		State = CharacterState.Uncontrol;
 	}
@@ -779,6 +779,7 @@ public class PlayerControl : Pathfinding2D, IDotDamage, ITrap, IStun
 		{
 			return;
 		}
+		controlCounter--;
 		State = lastState;
 	}
 

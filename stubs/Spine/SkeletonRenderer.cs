@@ -4,6 +4,8 @@ using UnityEngine;
 
 namespace Spine.Unity
 {
+    // As Spine's: the skeleton is drawn by the object's MeshRenderer.
+    [RequireComponent(typeof(MeshRenderer))]
     public class SkeletonRenderer : MonoBehaviour
     {
         public SkeletonDataAsset skeletonDataAsset;

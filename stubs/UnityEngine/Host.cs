@@ -159,12 +159,13 @@ namespace UnityEngine
         {
             bool now = go.activeInHierarchy;
             if (now == wasActive || !go.InScene) return;
-            Walk(go.transform, now);
+            Walk(go.transform, now, true);
         }
 
-        static void Walk(Transform t, bool activate)
+        // The object that was switched is walked even when its own activeSelf is now false (OnDisable).
+        static void Walk(Transform t, bool activate, bool root = false)
         {
-            if (!t.gameObject.activeSelf) return;
+            if (!root && !t.gameObject.activeSelf) return;
             foreach (MonoBehaviour mb in t.gameObject.GetComponents<MonoBehaviour>())
                 if (activate) mb.Activate(); else mb.Deactivate();
             foreach (Transform c in t.children.ToList()) Walk(c, activate);
