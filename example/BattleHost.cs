@@ -117,9 +117,20 @@ public static class BattleHost
     /// </summary>
     public static T Enemy<T>(string name) where T : EnemyControl
     {
+        T control = Unit<T>(name, 9);
+        control.gameObject.tag = "Enemy";
+        control.moveSpeed = 1f;
+        return control;
+    }
+
+    /// <summary>
+    /// A fighting unit's prefab "Prefabs/{name}" on the given layer: skeleton, collider, effects, sound,
+    /// Combat and the given control class.
+    /// </summary>
+    public static T Unit<T>(string name, int layer) where T : MonoBehaviour
+    {
         GameObject go = Host.Prefab(name);
-        go.tag = "Enemy";
-        go.layer = 9;
+        go.layer = layer;
         go.AddComponent<SkeletonAnimation>().skeletonDataAsset = new SkeletonDataAsset();
         BoxCollider box = go.AddComponent<BoxCollider>();
         box.center = new Vector3(0, 0.4f, 0);
@@ -128,7 +139,6 @@ public static class BattleHost
         go.AddComponent<AudioSource>();
         go.AddComponent<Combat>();
         T control = go.AddComponent<T>();
-        control.moveSpeed = 1f;
         Host.Register("Prefabs/" + name, go);
         return control;
     }

@@ -31,6 +31,11 @@ public class MapRoomHelp : MonoBehaviour {
     {
         if (isMapRoomHelpShow)
         {
+            // After level 1 the map leads to the store's draw until CanvasStoreHelp1 saves MapRoomGotoChouJiang.
+            if (Global.Instance().UnlockLevelNum >= 2 && PlayerPrefs.GetInt("MapRoomGotoChouJiang", 0) == 0)
+            {
+                Instantiate(Resources.Load<GameObject>("Prefabs/CanvasMapRoomGotoCjHelp"));
+            }
             return ;
         }
         GameObject canvasPrefab = Resources.Load<GameObject>("Prefabs/CanvasMapRoomHelp");

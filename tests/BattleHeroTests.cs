@@ -22,17 +22,7 @@ public class BattleHeroTests
     {
         TestWorld.Fresh();
         LevelManager m = BattleHost.Prefabs();
-        // Effects whose components the debuffs read, and the chicken of the change debuff.
-        foreach (string fx in new[] { "ST_b_3_xuanyun", "AT_a_5_kuangre", "AT_a_4_jiansu", "MT_b_4_zuzhou", "play_effect_MT_b_4_glow" })
-        {
-            GameObject go = Host.Prefab(fx);
-            go.AddComponent<MeshRenderer>();
-            go.AddComponent<ParticleSystem>();
-            Host.Register("Effects/Common/" + fx, go);
-        }
-        GameObject ji = Host.Prefab("ji");
-        ji.AddComponent<SkeletonAnimation>().skeletonDataAsset = new SkeletonDataAsset();
-        Host.Register("Prefabs/ji", ji);
+        TestWorld.RegisterEffects();
         Icon("Enemy1");
         level?.Invoke(m);
         return BattleHost.Scene();

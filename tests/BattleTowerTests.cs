@@ -40,16 +40,7 @@ public class BattleTowerTests
         GameObject coin = Host.Prefab("GoldCoin");
         TestWorld.Text("Label", TestWorld.Obj("Icon", coin.transform).transform);
         Host.Register("Effects/Common/GoldCoin", coin);
-        foreach (string fx in new[] { "ST_b_3_xuanyun", "MT_b_4_zuzhou", "play_effect_MT_b_4_glow", "AT_a_5_kuangre", "AT_a_4_jiansu" })
-        {
-            GameObject go = Host.Prefab(fx);
-            go.AddComponent<SpriteRenderer>();
-            go.AddComponent<ParticleSystem>();
-            Host.Register("Effects/Common/" + fx, go);
-        }
-        GameObject chicken = Host.Prefab("ji");
-        chicken.AddComponent<SkeletonAnimation>().skeletonDataAsset = new SkeletonDataAsset();
-        Host.Register("Prefabs/ji", chicken);
+        TestWorld.RegisterEffects();
 
         EnemyControl post = BattleHost.Enemy<EnemyControl>("Post");
         post.moveSpeed = 0;
@@ -103,18 +94,8 @@ public class BattleTowerTests
 
     static T Soldier<T>(string name) where T : MinBingControl
     {
-        GameObject go = Host.Prefab(name);
-        go.layer = 10;
-        go.AddComponent<SkeletonAnimation>().skeletonDataAsset = new SkeletonDataAsset();
-        BoxCollider box = go.AddComponent<BoxCollider>();
-        box.center = new Vector3(0, 0.4f, 0);
-        box.size = new Vector3(0.6f, 0.8f, 0.6f);
-        go.AddComponent<EffectControl>();
-        go.AddComponent<AudioSource>();
-        go.AddComponent<Combat>();
-        T s = go.AddComponent<T>();
+        T s = BattleHost.Unit<T>(name, 10);
         s.moveSpeed = 2;
-        Host.Register("Prefabs/" + name, go);
         return s;
     }
 

@@ -105,4 +105,21 @@ public static class TestWorld
             Host.Register("Prefabs/TowerIcon/BuiltTower" + id, icon);
         }
     }
+
+    /// <summary>
+    /// The effect prefabs whose components the buffs and debuffs read, and the chicken of the change debuff.
+    /// </summary>
+    public static void RegisterEffects()
+    {
+        foreach (string fx in new[] { "ST_b_3_xuanyun", "MT_b_4_zuzhou", "play_effect_MT_b_4_glow", "AT_a_5_kuangre", "AT_a_4_jiansu" })
+        {
+            GameObject go = Host.Prefab(fx);
+            go.AddComponent<SpriteRenderer>();
+            go.AddComponent<ParticleSystem>();
+            Host.Register("Effects/Common/" + fx, go);
+        }
+        GameObject chicken = Host.Prefab("ji");
+        chicken.AddComponent<Spine.Unity.SkeletonAnimation>().skeletonDataAsset = new Spine.Unity.SkeletonDataAsset();
+        Host.Register("Prefabs/ji", chicken);
+    }
 }
