@@ -70,7 +70,6 @@ namespace UnityEngine
             Host.ActiveChanged(gameObject, was);
         }
 
-        public int GetSiblingIndex() { return parentT is null ? 0 : parentT.children.IndexOf(this); }
         public void SetAsFirstSibling() { SetSiblingIndex(0); }
         public void SetAsLastSibling() { if (!(parentT is null)) SetSiblingIndex(parentT.children.Count - 1); }
 

@@ -18,7 +18,7 @@ namespace UnityEngine.UI
                 Graphic g = graphics[i];
                 if (g.enabled && g.raycastTarget && g.canvas == own && g.rectTransform != null
                     && g.rectTransform.ContainsScreenPoint(eventData.position))
-                    resultAppendList.Add(new RaycastResult { gameObject = g.gameObject, module = this });
+                    resultAppendList.Add(new RaycastResult { gameObject = g.gameObject });
             }
         }
     }
