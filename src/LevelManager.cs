@@ -64,11 +64,6 @@ public class LevelManager : MonoBehaviour
     void Awake()
     {
         gameObject.tag = "LevelManager";
-        // Fresh lists per level instance: the prefab's lists are shared by its copies.
-        enemies = new List<GameObject>();
-        configs = new List<SpawnConfig>();
-        currRoundNumber = 0;
-        totalRoundsNumber = 0;
         foreach (SpawnConfig c in spawns)
         {
             int round = Mathf.Max(1, c.round);

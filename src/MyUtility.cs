@@ -66,15 +66,7 @@ public static class MyUtility
     /// </summary>
     public static bool IsPointerOverUIObject(Canvas canvas, Vector3 screenPosition)
     {
-        if (canvas == null)
-        {
-            return false;
-        }
         GraphicRaycaster gr = canvas.GetComponent<GraphicRaycaster>();
-        if (gr == null)
-        {
-            return false;
-        }
         PointerEventData pd = new PointerEventData(EventSystem.current);
         pd.position = new Vector2(screenPosition.x, screenPosition.y);
         List<RaycastResult> list = new List<RaycastResult>();

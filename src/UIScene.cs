@@ -120,12 +120,8 @@ public class UIScene : MonoBehaviour
     /// </summary>
     protected void PlayCommonBtnPressSound()
     {
-        AudioSource source = null;
-        GameObject go = GameObject.Find("BgmControl");
-        if (go != null)
-        {
-            source = go.GetComponent<AudioSource>();
-        }
+        BGMControl control = bgm;
+        AudioSource source = control != null ? control.GetComponent<AudioSource>() : null;
         if (source == null)
         {
             source = audioSource;
