@@ -8,15 +8,15 @@ namespace DG.Tweening
     {
         static readonly List<Tween> tweens = new List<Tween>();
 
-        // Kills every live tween whose target is targetOrId; OnComplete runs only when complete.
-        public static int Kill(object targetOrId, bool complete = false)
+        // Kills every live tween whose target is targetOrId; OnComplete does not run.
+        public static int Kill(object targetOrId)
         {
             int n = 0;
             foreach (Tween t in tweens.ToArray())
             {
                 if (t.alive && ReferenceEquals(t.target, targetOrId))
                 {
-                    t.Stop(complete);
+                    t.Stop();
                     n++;
                 }
             }
@@ -32,12 +32,6 @@ namespace DG.Tweening
             Host.OnReset -= tweens.Clear;
             Host.OnReset += tweens.Clear;
             tweens.Add(t);
-        }
-
-        // Number of live tweens (for the host and tests).
-        internal static int ActiveCount
-        {
-            get { return tweens.Count; }
         }
 
         static void Tick(float unscaledDt)

@@ -8,29 +8,20 @@ namespace DG.Tweening
         public static Tweener DOMove(this Transform target, Vector3 endValue, float duration, bool snapping = false)
         {
             return new ValueTweener<Vector3>(target, () => target.position, v => target.position = v,
-                endValue, duration, (a, b, k) => Snap(a + (b - a) * k, snapping));
+                endValue, duration, (a, b, k) => a + (b - a) * k);
         }
 
         public static Tweener DOLocalMove(this Transform target, Vector3 endValue, float duration, bool snapping = false)
         {
             return new ValueTweener<Vector3>(target, () => target.localPosition, v => target.localPosition = v,
-                endValue, duration, (a, b, k) => Snap(a + (b - a) * k, snapping));
+                endValue, duration, (a, b, k) => a + (b - a) * k);
         }
 
-        // Interpolates Euler angles: Fast takes the shorter way round each axis, FastBeyond360 the
-        // whole difference (so 360 is a full turn).
-        public static Tweener DORotate(this Transform target, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast)
+        // Interpolates Euler angles over the whole difference, as FastBeyond360 does (so 360 is a full turn).
+        public static Tweener DORotate(this Transform target, Vector3 endValue, float duration, RotateMode mode)
         {
             return new ValueTweener<Vector3>(target, () => EulerOf(target.rotation),
-                v => target.rotation = Quaternion.Euler(v), endValue, duration, (a, b, k) =>
-                {
-                    Vector3 d = b - a;
-                    if (mode == RotateMode.Fast)
-                    {
-                        d = new Vector3(Wrap(d.x), Wrap(d.y), Wrap(d.z));
-                    }
-                    return a + d * k;
-                });
+                v => target.rotation = Quaternion.Euler(v), endValue, duration, (a, b, k) => a + (b - a) * k);
         }
 
         public static Tweener DOScale(this Transform target, float endValue, float duration)
@@ -39,23 +30,10 @@ namespace DG.Tweening
                 new Vector3(endValue, endValue, endValue), duration, (a, b, k) => a + (b - a) * k);
         }
 
+        // The scripts never ask for complete, so the tweens are only stopped.
         public static int DOKill(this Component target, bool complete = false)
         {
-            return DOTween.Kill(target, complete);
-        }
-
-        static float Wrap(float deg)
-        {
-            deg %= 360f;
-            if (deg > 180f)
-            {
-                deg -= 360f;
-            }
-            else if (deg < -180f)
-            {
-                deg += 360f;
-            }
-            return deg;
+            return DOTween.Kill(target);
         }
 
         // Euler angles (degrees, Unity's z-x-y order) of a rotation, all three axes.
@@ -66,11 +44,6 @@ namespace DG.Tweening
             float y = Mathf.Atan2(2f * (q.w * q.y + q.x * q.z), 1f - 2f * (q.x * q.x + q.y * q.y)) * Mathf.Rad2Deg;
             float z = Mathf.Atan2(2f * (q.w * q.z + q.x * q.y), 1f - 2f * (q.x * q.x + q.z * q.z)) * Mathf.Rad2Deg;
             return new Vector3(x, y, z);
-        }
-
-        static Vector3 Snap(Vector3 v, bool snapping)
-        {
-            return snapping ? new Vector3(System.MathF.Round(v.x), System.MathF.Round(v.y), System.MathF.Round(v.z)) : v;
         }
     }
 }

@@ -5,7 +5,7 @@ namespace DG.Tweening
 {
     public delegate void TweenCallback();
 
-    public enum RotateMode { Fast, FastBeyond360 }
+    public enum RotateMode { FastBeyond360 }
 
     public abstract class ABSSequentiable
     {
@@ -67,23 +67,10 @@ namespace DG.Tweening
             return false;
         }
 
-        // Stops the tween; with complete it jumps to the end and runs OnComplete.
-        internal void Stop(bool complete)
+        // Stops the tween where it is; OnComplete does not run.
+        internal void Stop()
         {
-            if (!alive)
-            {
-                return;
-            }
             alive = false;
-            if (complete)
-            {
-                if (!started)
-                {
-                    Capture();
-                }
-                Apply(1f);
-                onComplete?.Invoke();
-            }
         }
     }
 

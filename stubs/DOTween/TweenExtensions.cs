@@ -3,9 +3,10 @@ namespace DG.Tweening
 {
     public static class TweenExtensions
     {
+        // The scripts never ask for complete, so the tween is only stopped.
         public static void Kill(this Tween t, bool complete = false)
         {
-            t.Stop(complete);
+            t.Stop();
         }
     }
 

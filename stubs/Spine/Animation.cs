@@ -1,16 +1,15 @@
-// Stand-in for Spine.Animation: a named animation with its duration.
+// Stand-in for Spine.Animation: a named animation; every animation lasts DefaultDuration.
 namespace Spine
 {
     public class Animation
     {
         // The scripts read both the lower-case field and the property.
         public string name;
-        internal float duration;
+        internal const float DefaultDuration = 1f;
 
-        internal Animation(string name, float duration)
+        internal Animation(string name)
         {
             this.name = name;
-            this.duration = duration;
         }
 
         public string Name

@@ -10,14 +10,7 @@ namespace Spine
 
         public event TrackEntryDelegate Complete;
 
-        readonly Func<string, float> durationOf;
         readonly List<TrackEntry> tracks = new List<TrackEntry>();
-
-        // durationOf gives the length in seconds of an animation by name.
-        internal AnimationState(Func<string, float> durationOf)
-        {
-            this.durationOf = durationOf;
-        }
 
         // Replaces the track's current entry; nothing is raised until the next Update.
         public TrackEntry SetAnimation(int trackIndex, string animationName, bool loop)
@@ -26,7 +19,7 @@ namespace Spine
             {
                 throw new ArgumentNullException(nameof(animationName));
             }
-            var entry = new TrackEntry(trackIndex, new Animation(animationName, durationOf(animationName)), loop);
+            var entry = new TrackEntry(new Animation(animationName), loop);
             while (tracks.Count <= trackIndex)
             {
                 tracks.Add(null);

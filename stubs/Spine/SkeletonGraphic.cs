@@ -16,7 +16,7 @@ namespace Spine.Unity
             {
                 if (state == null)
                 {
-                    state = new AnimationState(name => SkeletonDataAsset.DurationOf(skeletonDataAsset, name));
+                    state = new AnimationState();
                 }
                 return state;
             }

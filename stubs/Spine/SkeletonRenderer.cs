@@ -34,11 +34,6 @@ namespace Spine.Unity
             }
         }
 
-        internal float DurationOf(string animation)
-        {
-            return SkeletonDataAsset.DurationOf(skeletonDataAsset, animation);
-        }
-
         // A clone shares the data asset but gets its own skeleton (same facing).
         protected internal override void CopyFrom(Component source, Func<UnityEngine.Object, UnityEngine.Object> remap)
         {
@@ -78,7 +73,7 @@ namespace Spine.Unity
             base.Initialize(overwrite);
             if (rebuild)
             {
-                state = new AnimationState(DurationOf);
+                state = new AnimationState();
             }
         }
 
@@ -90,7 +85,7 @@ namespace Spine.Unity
         protected internal override void CopyFrom(Component source, Func<UnityEngine.Object, UnityEngine.Object> remap)
         {
             base.CopyFrom(source, remap);
-            state = new AnimationState(DurationOf);
+            state = new AnimationState();
         }
     }
 }

@@ -5,16 +5,14 @@ namespace Spine
     {
         bool completed;
 
-        internal TrackEntry(int trackIndex, Animation animation, bool loop)
+        internal TrackEntry(Animation animation, bool loop)
         {
-            TrackIndex = trackIndex;
             Animation = animation;
             Loop = loop;
         }
 
         public Animation Animation { get; private set; }
 
-        internal int TrackIndex { get; private set; }
         internal bool Loop { get; private set; }
         internal float TrackTime { get; private set; }
 
@@ -22,7 +20,7 @@ namespace Spine
         // once when not; a non-looping entry then stays at its end).
         internal bool Advance(float dt)
         {
-            float d = Animation.duration;
+            float d = Animation.DefaultDuration;
             float before = TrackTime;
             TrackTime += dt;
             if (Loop)

@@ -25,7 +25,5 @@ namespace UnityEngine
             Vector3 a = min, b = max, c = o.min, d = o.max;
             return a.x <= d.x && b.x >= c.x && a.y <= d.y && b.y >= c.y;
         }
-
-        public override string ToString() { return $"Center: {center}, Extents: {extents}"; }
     }
 }

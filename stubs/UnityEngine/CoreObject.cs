@@ -77,7 +77,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() { return go.GetComponent<T>(); }
         public Component GetComponent(string type) { return go.GetComponent(type); }
-        public Component GetComponent(Type type) { return go.GetComponent(type); }
         public void SendMessage(string methodName, object value) { go.SendMessage(methodName, value); }
 
         // Includes this object; inactive children are left out, as in Unity.

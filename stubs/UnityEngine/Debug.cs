@@ -6,7 +6,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) { Console.WriteLine(message); }
-        internal static void LogError(object message) { Console.Error.WriteLine(message); }
     }
 
     public static class Gizmos

@@ -58,7 +58,6 @@ namespace UnityEngine
 
         public static void SetMouse(Vector3 position, bool down, bool up) { Input.Set(position, down, up); }
         public static void PressKey(KeyCode key) { Input.pendingKeys.Add(key); }
-        public static void SetScreen(int width, int height) { Screen.width = width; Screen.height = height; }
 
         public static void Run(float seconds, float dt = 1f / 30f)
         {
@@ -284,16 +283,14 @@ namespace UnityEngine
         public static float deltaTime { get; private set; }
         public static float time { get; private set; }
         public static float timeScale { get; set; } = 1f;
-        internal static float unscaledDeltaTime { get; private set; }
 
         internal static void Advance(float dt)
         {
-            unscaledDeltaTime = dt;
             deltaTime = dt * timeScale;
             time += deltaTime;
         }
 
-        internal static void Reset() { deltaTime = time = unscaledDeltaTime = 0f; timeScale = 1f; }
+        internal static void Reset() { deltaTime = time = 0f; timeScale = 1f; }
     }
 
     public static class Input

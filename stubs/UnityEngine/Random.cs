@@ -10,8 +10,6 @@ namespace UnityEngine
         // [0, 1] with both ends included, as Unity's.
         public static float value { get { return (float)(rng.Next() / (double)(int.MaxValue - 1)); } }
 
-        public static float Range(float min, float max) { return min + (max - min) * value; }
-
         // max is excluded; a reversed range gives (max, min].
         public static int Range(int min, int max)
         {
