@@ -7,19 +7,19 @@ using UnityEngine;
 /// </summary>
 public class LevelManager : MonoBehaviour
 {
-    [Tooltip("Gold at the start of the battle")]
+    [Tooltip("开局时的战场资金")]
     public int BattleGold = 100;
-    [Tooltip("Lives: how many escapes the player can afford")]
+    [Tooltip("玩家生命值（可承受的逃脱数）")]
     public int AllowedEscape = 20;
-    [Tooltip("Route ends; the hero starts at the first one")]
+    [Tooltip("路线终点，英雄从第一个出发")]
     public Vector3[] endPoints;
-    [Tooltip("Routes the enemies walk")]
+    [Tooltip("怪物行走的路线")]
     public List<LevelRoute> routes = new List<LevelRoute>();
-    [Tooltip("Spawn entries of all rounds")]
+    [Tooltip("所有波次的出怪配置")]
     public List<SpawnConfig> spawns = new List<SpawnConfig>();
-    [Tooltip("Seconds before the first round starts")]
+    [Tooltip("第一波开始前的秒数")]
     public float firstRoundDelay = 3f;
-    [Tooltip("Seconds from the last spawn of a round to the next round")]
+    [Tooltip("一波最后出怪到下一波开始的秒数")]
     public float roundInterval = 5f;
 
     // Diamonds picked up in this battle.
@@ -181,12 +181,12 @@ public class LevelRoute
 [System.Serializable]
 public class SpawnConfig
 {
-    [Tooltip("Round, from 1")]
+    [Tooltip("波次（从1开始）")]
     public int round = 1;
     public GameObject enemyPrefab;
-    [Tooltip("Index into LevelManager.routes")]
+    [Tooltip("LevelManager.routes中的路线序号")]
     public int route;
-    [Tooltip("Seconds after the round starts")]
+    [Tooltip("本波开始后的秒数")]
     public float delay;
     public int count = 1;
     public float interval = 1f;

@@ -659,26 +659,6 @@ public class BattleHeroTests
     }
 
     [Fact]
-    public void AWinShowsItsPanelThreeSecondsLaterWithTheGemsPickedUp()
-    {
-        BattleHost.Battle b = Battle(m => E(m.spawns[0].enemyPrefab).diamondChance = 1f);
-        int gems = Global.Instance().Gems;
-        b.DragTower(b.TowerSlots[0], b.TurretBase);
-        Assert.True(Until(() => b.Fight.IsWin, 60f));
-        Assert.Equal(b.Level.spawns.Sum(s => s.count), b.Level.collectedGems);
-
-        Host.Run(2.9f);
-        Assert.False(b.Fight.canvasWinFirstTime.activeSelf);
-        Host.Run(0.2f);
-        Assert.True(b.Fight.canvasWinFirstTime.activeSelf);
-        Assert.Equal(0f, Time.timeScale);
-        Assert.Contains("star3", b.Fight.canvasWinFirstTime.GetComponent<Animator>().triggers);
-        Assert.Equal(gems + b.Level.collectedGems, Global.Instance().Gems);
-        Assert.Equal("win", Music());
-        Assert.Empty(Host.Errors);
-    }
-
-    [Fact]
     public void AFailAtNoLivesShowsItsPanelWithRetryStoreAndQuit()
     {
         foreach ((Action<FightScene> press, string scene) in new (Action<FightScene>, string)[]

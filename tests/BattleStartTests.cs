@@ -34,11 +34,14 @@ public class BattleStartTests
     }
 
     [Fact]
-    public void ATowerDraggedOntoTheBaseEarnsGoldAndWins()
+    public void ATowerDraggedOntoTheBaseEarnsGoldAndGemsAndWins()
     {
         TestWorld.Fresh();
-        BattleHost.Battle b = BattleHost.Build();
+        // Every enemy drops a gem.
+        BattleHost.Prefabs().spawns[0].enemyPrefab.GetComponent<EnemyControl>().diamondChance = 1f;
+        BattleHost.Battle b = BattleHost.Scene();
         int lives = b.Level.AllowedEscape;
+        int gems = Global.Instance().Gems;
         int gold = b.Level.BattleGold - MyUtility.GetTowerByID(1).GetComponent<TurretControl>().buildCost;
         b.DragTower(b.TowerSlots[0], b.TurretBase);
         Assert.Equal(gold, b.Level.BattleGold);
@@ -56,11 +59,19 @@ public class BattleStartTests
         Assert.True(b.Fight.IsWin);
         Assert.Equal(b.Level.spawns.Sum(s => s.count), killed.Count);
         Assert.Equal(lives, b.Level.AllowedEscape);
+        Assert.Equal(killed.Count, b.Level.collectedGems);
 
-        // The win panel of a first clear comes 3 s later, with the stars of a battle that lost no life.
-        Host.Run(3.1f, BattleHost.Dt);
+        // The win panel of a first clear comes 3 s later, with the stars of a battle that lost no life
+        // and the gems picked up.
+        Host.Run(2.9f, BattleHost.Dt);
+        Assert.False(b.Fight.canvasWinFirstTime.activeSelf);
+        Host.Run(0.2f, BattleHost.Dt);
         Assert.True(b.Fight.canvasWinFirstTime.activeSelf);
+        Assert.Equal(0f, Time.timeScale);
+        Assert.Contains("star3", b.Fight.canvasWinFirstTime.GetComponent<Animator>().triggers);
         Assert.Equal(3, Global.Instance().GetLevelStar(1));
+        Assert.Equal(gems + b.Level.collectedGems, Global.Instance().Gems);
+        Assert.Equal("win", GameObject.Find("BgmControl").GetComponent<AudioSource>().clip.name);
         Assert.Equal(2, Global.Instance().UnlockLevelNum);
         Assert.Empty(Host.Errors);
     }

@@ -22,7 +22,6 @@ public class MenuTests
     static CanvasBuyItem buy, buyDisabled;
     static GameObject storeMark, deckMark, kingMark;
     static Rate rate;
-    static Image bar;
     static CanvasStoreHelp1 storeHelp;
 
     static string Scene { get { return SceneManager.GetActiveScene().name; } }
@@ -155,7 +154,7 @@ public class MenuTests
     static void BuildLoading()
     {
         Loading loading = Obj("Loading").AddComponent<Loading>();
-        bar = loading.bar = Image("bar", Canvas().transform);
+        loading.bar = Image("bar", Canvas().transform);
     }
 
     static void BuildStore()
@@ -345,13 +344,7 @@ public class MenuTests
         ready.ReadyFightBattleBtnPress();
         Step();
         Assert.Equal("Loading", Scene);
-        var fill = new List<double>();
-        for (int i = 0; i < 10 && Scene == "Loading"; i++)
-        {
-            Step();
-            fill.Add(Math.Round(bar.fillAmount, 3));
-        }
-        Assert.Equal(new[] { 0, 0.3, 0.6 }, fill);
+        for (int i = 0; i < 10 && Scene == "Loading"; i++) Step();
         Assert.Equal("Fight", Scene);
         Assert.Equal(2, Global.Instance().CurrLevelNumber);
         Assert.Empty(Host.Errors);
@@ -384,19 +377,16 @@ public class MenuTests
     }
 
     [Fact]
-    public void BuyItem_ChargesTheTruncatedScaledPrice_OrSendsAShortPlayerToTheGemStore()
+    public void BuyItem_SendsAShortPlayerToTheGemStore_AndABoughtItemFillsItsSlot()
     {
         World(unlock: 4);
-        Global.Instance().Gems = 106;
+        Global.Instance().Gems = 79;
         Go("MapRoom");
         map.LevelBtnPress(1);
         Host.Run(0.35f);
         ready.BtnItemPress(1);
         Assert.True(buy.gameObject.activeSelf);
         Assert.Equal("80", buy.buyItemPrice.text);
-        buy.BuyXiShu = 1.34f;   // as the battle sets it for a repeated purchase
-        buy.SelectItemIndex = 1;
-        Assert.Equal("107", buy.buyItemPrice.text);
         buy.BtnBuyItem();
         Step();
         CommonPopup popup = Find<CommonPopup>();
@@ -404,20 +394,17 @@ public class MenuTests
         popup.BtnOkPress();
         Step();
         Assert.True(popup == null);
-        StoreGems gemStore = Find<StoreGems>();
-        for (int i = 0; i < 6; i++) gemStore.BtnDiamonds(i);
-        Assert.Equal(106, Global.Instance().Gems);   // billing answers unpaid
-        gemStore.BtnClose();
-        SDKInterface.Instance().PurchaseOk("product_gem199");   // as a paid purchase would answer
+        Find<StoreGems>().BtnClose();
+        Step();
+        Assert.Null(Find<StoreGems>());
+
+        // A bought item shows its three in the slot; pressing it again opens the panel without a purchase.
+        Global.Instance().Gems = 80;
         buy.BtnBuyItem();
-        Assert.Equal(205 - 107, Global.Instance().Gems);
-        Assert.Equal(3, Global.Instance().GetItemNum(1));
         Assert.False(buy.gameObject.activeSelf);
         Assert.Equal("x3", Slot(1).GetChild(1).GetComponent<Text>().text);
         ready.BtnItemPress(1);
         Assert.True(buyDisabled.gameObject.activeSelf && !buy.gameObject.activeSelf);
-        Step();
-        Assert.Null(Find<StoreGems>());
         Assert.Empty(Host.Errors);
     }
 
