@@ -5,13 +5,14 @@ namespace DG.Tweening
 {
     public static class ShortcutExtensions
     {
+        // The scripts never snap (CanvasFightHelp1 passes false).
         public static Tweener DOMove(this Transform target, Vector3 endValue, float duration, bool snapping = false)
         {
             return new ValueTweener<Vector3>(target, () => target.position, v => target.position = v,
                 endValue, duration, (a, b, k) => a + (b - a) * k);
         }
 
-        public static Tweener DOLocalMove(this Transform target, Vector3 endValue, float duration, bool snapping = false)
+        public static Tweener DOLocalMove(this Transform target, Vector3 endValue, float duration)
         {
             return new ValueTweener<Vector3>(target, () => target.localPosition, v => target.localPosition = v,
                 endValue, duration, (a, b, k) => a + (b - a) * k);
