@@ -120,7 +120,6 @@ public class BattleHeroTests
     static void Set(object o, string name, object v) { Field(o.GetType(), name).SetValue(o, v); }
     static T Get<T>(object o, string name) { return (T)Field(o.GetType(), name).GetValue(o); }
 
-    static string Music() { return GameObject.Find("BgmControl").GetComponent<AudioSource>().clip.name; }
 
     // ---------------------------------------------------------------- the parts
 
@@ -429,7 +428,7 @@ public class BattleHeroTests
         });
         GameObject boss = FirstEnemy(b);
         Host.Step(Dt);
-        Assert.Equal("boss", Music());
+        Assert.Equal("boss", TestWorld.Music());
         C(boss).BeHitted(b.Hero.gameObject, 1000, DamageType.Magic);
         Assert.True(b.Fight.IsWin);
         Assert.NotEmpty(b.Level.Configs);
@@ -676,7 +675,7 @@ public class BattleHeroTests
             Assert.Equal("0", b.Fight.textFailCollectedGems.text);
             Assert.True(b.Fight.btnGotoStore.activeSelf);
             Assert.False(b.Fight.btnWatchVideo.activeSelf);
-            Assert.Equal("fail", Music());
+            Assert.Equal("fail", TestWorld.Music());
             Assert.False(b.Fight.IsWin);
 
             press(b.Fight);

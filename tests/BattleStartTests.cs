@@ -71,7 +71,7 @@ public class BattleStartTests
         Assert.Contains("star3", b.Fight.canvasWinFirstTime.GetComponent<Animator>().triggers);
         Assert.Equal(3, Global.Instance().GetLevelStar(1));
         Assert.Equal(gems + b.Level.collectedGems, Global.Instance().Gems);
-        Assert.Equal("win", GameObject.Find("BgmControl").GetComponent<AudioSource>().clip.name);
+        Assert.Equal("win", TestWorld.Music());
         Assert.Equal(2, Global.Instance().UnlockLevelNum);
         Assert.Empty(Host.Errors);
     }

@@ -32,6 +32,11 @@ public static class TestWorld
     }
 
     /// <summary>
+    /// The name of the clip the persistent "BgmControl" plays.
+    /// </summary>
+    public static string Music() { return GameObject.Find("BgmControl").GetComponent<AudioSource>().clip.name; }
+
+    /// <summary>
     /// The objects the logo scene leaves alive for every later scene: "BgmControl" and "SDKInterface".
     /// </summary>
     public static BGMControl Persistent()

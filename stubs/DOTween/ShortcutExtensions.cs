@@ -9,26 +9,26 @@ namespace DG.Tweening
         public static Tweener DOMove(this Transform target, Vector3 endValue, float duration, bool snapping = false)
         {
             return new ValueTweener<Vector3>(target, () => target.position, v => target.position = v,
-                endValue, duration, (a, b, k) => a + (b - a) * k);
+                endValue, duration, Vector3.Lerp);
         }
 
         public static Tweener DOLocalMove(this Transform target, Vector3 endValue, float duration)
         {
             return new ValueTweener<Vector3>(target, () => target.localPosition, v => target.localPosition = v,
-                endValue, duration, (a, b, k) => a + (b - a) * k);
+                endValue, duration, Vector3.Lerp);
         }
 
         // Interpolates Euler angles over the whole difference, as FastBeyond360 does (so 360 is a full turn).
         public static Tweener DORotate(this Transform target, Vector3 endValue, float duration, RotateMode mode)
         {
             return new ValueTweener<Vector3>(target, () => EulerOf(target.rotation),
-                v => target.rotation = Quaternion.Euler(v), endValue, duration, (a, b, k) => a + (b - a) * k);
+                v => target.rotation = Quaternion.Euler(v), endValue, duration, Vector3.Lerp);
         }
 
         public static Tweener DOScale(this Transform target, float endValue, float duration)
         {
             return new ValueTweener<Vector3>(target, () => target.localScale, v => target.localScale = v,
-                new Vector3(endValue, endValue, endValue), duration, (a, b, k) => a + (b - a) * k);
+                new Vector3(endValue, endValue, endValue), duration, Vector3.Lerp);
         }
 
         // The scripts never ask for complete, so the tweens are only stopped.
