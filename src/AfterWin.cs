@@ -48,9 +48,9 @@ public class AfterWin : UIScene
         // Int Range excludes the upper bound, so bestIndex is 0..7 and cards must hold at least
         // eight entries.
         bestIndex = UnityEngine.Random.Range(0, 8);
-        // Reads the stars of the most recently unlocked level; 1 star gives a green tower, 2 a
-        // blue one, anything else an orange one.
-        starNum = Global.Instance().GetLevelStar(Global.Instance().UnlockLevelNum - 1);
+        // Reads the stars of the level just won; 1 star gives a green tower, 2 a blue one,
+        // anything else an orange one.
+        starNum = Global.Instance().GetLevelStar(Global.Instance().CurrLevelNumber);
         if (starNum == 1)
         {
             bestTowerId = Global.Instance().greenTowerID[UnityEngine.Random.Range(0, Global.Instance().greenTowerID.Length)];

@@ -23,6 +23,11 @@ public class BulletCurveExplode : Bullet
     // Use this for initialization
     void Start()
     {
+        // A target gone before the first frame leaves Update to destroy the bullet.
+        if (TargetObj == null)
+        {
+            return;
+        }
         previousPoint = startPoint = transform.position;
         // The landing point is fixed at launch; a moving target does not change it.
         explodePoint = TargetObj.transform.position + new Vector3(0, 0.3f, 0);

@@ -171,10 +171,14 @@ public class CanvasTowerInfo : UIScene
 
     public void BtnDecompose()
     {
+        // With no copy left (a second press during the closing tween) nothing is scrapped.
+        if (Global.Instance().GetTowerLeftNum(TowerID) <= 0)
+        {
+            return;
+        }
         SDKInterface.Instance().DisenchantTower(TowerID);
         GameObject go = MyUtility.GetTowerByID(TowerID);
         TurretControl tc = go.GetComponent<TurretControl>();
-        // Scrapping does not check the count first, so the count can go below zero.
         Global.Instance().Dusts += tc.DisenchantDustValue;
         Global.Instance().SetTowerLeftNum(TowerID, Global.Instance().GetTowerLeftNum(TowerID) - 1);
         audioSource.clip = soundDissan;

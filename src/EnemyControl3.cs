@@ -16,10 +16,10 @@ public class EnemyControl3 : EnemyControl
 
     protected override void SelfUpdate()
     {
-        // This timer runs in every state, including Uncontrol and Dead, because SelfUpdate is
-        // called before the state dispatch.
+        // This timer runs in every state because SelfUpdate is called before the state dispatch,
+        // but a dead or uncontrolled enemy waits to summon until it can act again.
         deltaTime += Time.deltaTime;
-        if (deltaTime >= coolDownTime)
+        if (deltaTime >= coolDownTime && State != CharacterState.Dead && State != CharacterState.Uncontrol)
         {
             deltaTime = 0;
             spine.AnimationState.SetAnimation(0, "attack_2", false);

@@ -229,6 +229,8 @@ public class EnemyControl8 : EnemyControl
         // EffectTower works on a copy, so each turret is picked at most once. Fewer turrets than
         // effectTowerNum means all of them are trapped.
         List<GameObject> originlTurrets = new List<GameObject>(turrets);
+        // Turrets sold or destroyed since the attack started are left out.
+        originlTurrets.RemoveAll(t => t == null);
 
         for (int i = 0; i < effectTowerNum; ++i)
         {

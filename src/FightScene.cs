@@ -231,6 +231,8 @@ public class FightScene : UIScene
 		// Update stays frozen.
 		levelManager.AllowedEscape += 5;
 		isFail = false;
+		// The gems picked up so far were credited by the fail screen.
+		levelManager.collectedGems = 0;
 		canvasFail.SetActive(false);
 		Time.timeScale = 1;
 	}
@@ -352,12 +354,11 @@ public class FightScene : UIScene
 		levelText.text = PlayerControl.PlayerLevel.ToString ();
 		UpdateTowerIcon ();
 		UpdateSkillIcon ();
-        // Win is tested before fail, so a frame meeting both sets isWin; fail then still runs on
-        // that frame.
+        // Win is tested before fail, so a frame meeting both sets isWin and fail does not run.
         if (CheckWin()) {
             SetWin();
         }
-        if (CheckFail())
+        else if (CheckFail())
         {
             isFail = true;
             canvasFail.SetActive(true);

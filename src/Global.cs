@@ -89,7 +89,7 @@ public class Global
     /// </summary>
     public int GetTowerLeftNum(int id)
     {
-        // int.MinValue marks a count never saved (a saved count may be negative after a scrap).
+        // int.MinValue marks a count never saved, since a saved count may be 0.
         int num = PlayerPrefs.GetInt("GlobalTowerNum" + id, int.MinValue);
         if (num != int.MinValue)
         {

@@ -111,7 +111,7 @@ public class MinBingControl : Pathfinding2D, IPointerClickHandler
 					}
 					else
 					{
-						spine.AnimationState.SetAnimation(0, "move", false);
+						spine.AnimationState.SetAnimation(0, "move", true);
 					}
 					break;
 				default:

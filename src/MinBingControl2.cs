@@ -17,15 +17,18 @@ public class MinBingControl2:MinBingControl
     /// </summary>
     private void dodgeCb(GameObject sender, GameObject attacker)
     {
-        combat.AttackMax += 40;
-        combat.AttackMin += 40;
+        // Further dodges before then add nothing more.
+        if (!justDodge)
+        {
+            combat.AttackMax += 40;
+            combat.AttackMin += 40;
+        }
         justDodge = true;
     }
 
     private void hitCb(GameObject sender)
     {
-        // The flag prevents subtracting the bonus twice, so repeated dodges before a hit stack
-        // only if each is followed by a hit.
+        // The flag prevents subtracting the bonus twice.
         if (justDodge)
         {
             combat.AttackMax -= 40;

@@ -548,8 +548,10 @@ public class TurretControl : MonoBehaviour, IAddRange, IAddAttack, ITrap, IPoint
     /// <param name="percent">Percent.</param>
     public void AddAttackPercentDone(float percent)
     {
-        attackMin = (int)(attackMin / (1 + percent));
-        attackMax = (int)(attackMax / (1 + percent));
+        // Rounded up, since AddAttackPercent truncated the bonus: 10 + 25% is 12, and 12 / 1.25
+        // is 9.6, which gives back 10.
+        attackMin = Mathf.CeilToInt(attackMin / (1 + percent));
+        attackMax = Mathf.CeilToInt(attackMax / (1 + percent));
     }
 
     public void Trap()

@@ -380,7 +380,7 @@ public class BattleHeroTests
     [Fact]
     public void ASummonerAddsItsPackTheSeaKingTrapsTowersAndABossDeathWins()
     {
-        // 3 summons its pack around itself into the level's enemies, on its own way.
+        // 3 summons its pack around itself into the level's enemies, on its own way, but not while stunned.
         BattleHost.Battle b = Battle(m =>
         {
             EnemyControl3 k = Only<EnemyControl3>(m, "WolfKing");
@@ -389,7 +389,9 @@ public class BattleHeroTests
             k.coolDownTime = 1;
         });
         GameObject king = FirstEnemy(b);
-        Assert.True(Until(() => b.Level.Enemies.Count == 4, 3f));
+        Give(king, b.Hero.gameObject, new BuffDebuff3(3f));
+        Assert.False(Until(() => b.Level.Enemies.Count > 1, 2.9f));
+        Assert.True(Until(() => b.Level.Enemies.Count == 4, 1.5f));
         foreach (GameObject wolf in b.Level.Enemies.Skip(1))
         {
             Assert.InRange(Dist(wolf, king), 1.4f, 1.6f);
@@ -497,6 +499,7 @@ public class BattleHeroTests
         BattleHost.Battle b = Battle(m => MyUtility.GetTowerByID(1).AddComponent<EffectControl>());
         b.DragTower(b.TowerSlots[0], b.TurretBase);
         TurretControl t = UnityEngine.Object.FindObjectOfType<TurretControl>();
+        t.attackMax = 14;   // 14 + 20% is 16, and taking the 20% off must give 14 back
         int min = t.attackMin, max = t.attackMax;
         float range = t.attackDistance;
 
@@ -684,6 +687,37 @@ public class BattleHeroTests
             Assert.Equal(1f, Time.timeScale);
             Assert.Empty(Host.Errors);
         }
+
+        // A video continue gives 5 lives; the gems the fail screen credited are not credited again on the win.
+        BattleHost.Battle c = Battle(m =>
+        {
+            m.AllowedEscape = 1;
+            E(m.spawns[0].enemyPrefab).moveSpeed = 10;
+            E(m.spawns[0].enemyPrefab).diamondChance = 1;
+        });
+        int gems = Global.Instance().Gems, drop = E(c.Level.spawns[0].enemyPrefab).diamond;
+        C(FirstEnemy(c)).BeHitted(c.Hero.gameObject, 100000, DamageType.Magic);
+        Assert.True(Until(() => c.Fight.IsFail));
+        Assert.Equal(gems + drop, Global.Instance().Gems);
+        c.Fight.BtnWatchVideo();
+        Assert.Equal(1f, Time.timeScale);
+        // Each enemy is killed on its first frame after it starts; every kill drops a gem.
+        HashSet<GameObject> seen = new HashSet<GameObject>(c.Level.Enemies), dead = new HashSet<GameObject>(c.Level.Enemies.Where(e => C(e).Health <= 0));
+        int later = 0;
+        Assert.True(Until(() =>
+        {
+            foreach (GameObject e in c.Level.Enemies.ToArray())
+            {
+                if (seen.Add(e)) continue;
+                if (C(e).Health > 0) C(e).BeHitted(c.Hero.gameObject, 100000, DamageType.Magic);
+                if (dead.Add(e)) later += drop;
+            }
+            return c.Fight.IsWin;
+        }));
+        Host.Run(3.1f);
+        Assert.True(c.Fight.canvasWinFirstTime.activeSelf);
+        Assert.Equal(gems + drop + later, Global.Instance().Gems);
+        Assert.Empty(Host.Errors);
     }
 
     // ---------------------------------------------------------------- the rules

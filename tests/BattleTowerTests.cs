@@ -448,6 +448,9 @@ public class BattleTowerTests
         };
         kinds[0].GetComponent<Combat>().AttackMax = 11;
         typeof(Combat).GetField("dodgeRate", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(kinds[1].GetComponent<Combat>(), 1f);
+        // Soldier 2 strikes every 2 s, so it dodges several blows between two strikes.
+        typeof(Combat).GetField("attackSpeed", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(kinds[1].GetComponent<Combat>(), 2f);
+        int max2 = kinds[1].GetComponent<Combat>().AttackMax, top2 = 0;
         int[] foeAttack = { 0, 30, 0, 1000, 0, 40 };
         Combat[] foes = new Combat[6];
         List<int>[] before = new List<int>[6];
@@ -475,6 +478,7 @@ public class BattleTowerTests
         {
             Host.Step(Dt);
             stunned |= foes[2].GetComponent<EnemyControl>().State == CharacterState.Uncontrol;
+            foreach (MinBingControl2 s in Host.AllComponents<MinBingControl2>()) top2 = Mathf.Max(top2, s.GetComponent<Combat>().AttackMax);
             healed |= struck != null && struck.Health > struckHealth;
         }
         List<int>[] hits = before.Select(l => l.Zip(l.Skip(1), (a, b) => a - b).ToList()).ToArray();
@@ -482,8 +486,9 @@ public class BattleTowerTests
         Assert.Contains(10, hits[0]);
         Assert.Contains(hits[0], d => d == 20 || d == 21);
         Assert.Contains(75, hits[0]);
-        // 2: every blow dodged, and each dodge adds 40 to its next strike.
+        // 2: every blow dodged, and the dodges before a strike add 40 to it once.
         Assert.All(Host.AllComponents<MinBingControl2>(), s => Assert.Equal(100, s.GetComponent<Combat>().Health));
+        Assert.Equal(max2 + 40, top2);
         Assert.Contains(hits[1], d => d >= 50);
         // 3: its blows stun now and then.
         Assert.True(stunned);

@@ -410,6 +410,8 @@ public class DeckStoreTests
         Assert.Equal(new[] { "2", "+10", "-" }, new[] { card.towerCost.text, ButtonText(card.decompose), ButtonText(card.compose) });
         Assert.Equal("icon4", card.towerIcon.sprite.name);
         card.BtnDecompose();
+        Host.Step(0.1f);
+        card.BtnDecompose();    // pressed again while the card closes: the last copy is gone already
         Host.Run(0.4f);
         Assert.Null(Find<CanvasTowerInfo>());
         Assert.Equal(25, Global.Instance().Dusts);
@@ -671,6 +673,7 @@ public class DeckStoreTests
     {
         Begin();
         Global.Instance().UnlockLevelNum = 3;
+        Global.Instance().CurrLevelNumber = 2;
         Global.Instance().SetLevelStar(2, 2);
         AfterWin w = OpenAfterWin();
         Assert.Equal("lottery", bgm.GetComponent<AudioSource>().clip.name);
@@ -699,11 +702,14 @@ public class DeckStoreTests
     [Fact]
     public void AfterWin_OneStarGivesGreenThreeOrange_AClickSkipsTheDeal_LeavingUnrewardedAsksFirst()
     {
+        // A replay of level 2: its stars count, not those of the newest level 4.
         foreach ((int stars, TowerQuality best) in new[] { (1, TowerQuality.Green), (3, TowerQuality.Orange) })
         {
             Begin();
-            Global.Instance().UnlockLevelNum = 2;
-            Global.Instance().SetLevelStar(1, stars);
+            Global.Instance().UnlockLevelNum = 5;
+            Global.Instance().SetLevelStar(4, 4 - stars);
+            Global.Instance().CurrLevelNumber = 2;
+            Global.Instance().SetLevelStar(2, stars);
             AfterWin w = OpenAfterWin();
             w.AniFinished();
             w.CardPress(0);
