@@ -171,8 +171,8 @@ public class CanvasTowerInfo : UIScene
 
     public void BtnDecompose()
     {
-        // With no copy left (a second press during the closing tween) nothing is scrapped.
-        if (Global.Instance().GetTowerLeftNum(TowerID) <= 0)
+        // A tower no longer held (a second press during the closing tween) is not scrapped.
+        if (!Global.Instance().IsTowerUnlock(TowerID))
         {
             return;
         }
