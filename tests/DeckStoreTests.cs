@@ -9,7 +9,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Jobs 4, 5, 6, 7 and 9: battle deck, tower card, store and chests, hero room, after-win cards.
+/// Battle deck, tower card, store and chests, hero room and after-win cards.
 /// </summary>
 public class DeckStoreTests
 {
@@ -258,7 +258,7 @@ public class DeckStoreTests
     static int[] Counts() { return Enumerable.Range(1, 40).Select(id => Global.Instance().GetTowerLeftNum(id)).ToArray(); }
     #endregion
 
-    // Job 4: a new player's first deck: the help's tower, a tab, a tower in and one out, back to the map.
+    // A new player's first deck: the help's tower, a tab, a tower in and one out, back to the map.
     [Fact]
     public void BattleDeck_FirstVisitHelpThenDragInAndOutAndBackToMap()
     {
@@ -398,7 +398,7 @@ public class DeckStoreTests
         Assert.Empty(Host.Errors);
     }
 
-    // Job 5: a tower card opened from the deck's strip: scrap it for dust, then craft it back.
+    // A tower card opened from the deck's strip: scrap it for dust, then craft it back.
     [Fact]
     public void TowerCard_DecomposePaysDustAndComposeBuysTheTowerBack_DeckStripFollows()
     {
@@ -469,7 +469,7 @@ public class DeckStoreTests
         Assert.Empty(Host.Errors);
     }
 
-    // Job 6: the free draw, then a rare chest paid with gems the billing answer brought.
+    // The free draw, then a rare chest paid with gems the billing answer brought.
     [Fact]
     public void Store_FreeDrawOnceThenRareChestForGems_CardsAddTowers_ThenSagaChest()
     {
@@ -603,7 +603,7 @@ public class DeckStoreTests
         return h;
     }
 
-    // Job 7: a level-10 hero trains one skill to its cap, then resets.
+    // A level-10 hero trains one skill to its cap, then resets.
     [Fact]
     public void HeroRoom_PointsFromTheLevel_SelectShowsDescription_TrainToThree_ResetGivesPointsBack()
     {
@@ -667,7 +667,7 @@ public class DeckStoreTests
         Assert.Empty(Host.Errors);
     }
 
-    // Job 9: cards after a first two-star win: one press, one tower, the best card is blue, back to the map.
+    // Cards after a first two-star win: one press, one tower, the best card is blue, back to the map.
     [Fact]
     public void AfterWin_CardPressAddsOneTower_BestCardFollowsTheStars_BackToMap()
     {

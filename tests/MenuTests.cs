@@ -10,7 +10,7 @@ using static TestWorld;
 using Object = UnityEngine.Object;
 
 /// <summary>
-/// Menu screens (PLAN jobs 1, 2, 3, 10, 11): title, world map, ready fight, loading, popups, back key, music.
+/// Menu screens: title, world map, ready fight, loading, popups, back key, music.
 /// </summary>
 public class MenuTests
 {
@@ -168,7 +168,7 @@ public class MenuTests
         Obj("StoreHelp").AddComponent<StoreHelp>().canvasStoreHelp1 = storeHelp.gameObject;
     }
 
-    // ---- Job 1: title ----
+    // ---- title ----
     [Fact]
     public void Title_LogoLoadsMain_WhichDropsTheLogoPlaysMusicAndGoesToTheMapOnATapOffTheUi()
     {
@@ -192,7 +192,7 @@ public class MenuTests
         Assert.Empty(Host.Errors);
     }
 
-    // ---- Job 2: world map ----
+    // ---- world map ----
     [Fact]
     public void Map_ShowsProgress_OpensTheReadyPanelOnlyForUnlockedLevels_AndItsButtonsLoadTheirScenes()
     {
@@ -327,7 +327,7 @@ public class MenuTests
         Assert.Empty(Host.Errors);
     }
 
-    // ---- Job 3: ready fight ----
+    // ---- ready fight ----
     [Fact]
     public void ReadyFight_ShowsTheDeckByQuality_AndBattleGoesThroughLoadingToTheFight()
     {
@@ -408,7 +408,7 @@ public class MenuTests
         Assert.Empty(Host.Errors);
     }
 
-    // ---- Job 10: popups, rate, back key ----
+    // ---- popups, rate, back key ----
     [Fact]
     public void BattleWithoutTowers_ThePopupsCancelJustClosesIt_AndOkGoesToTheDeck()
     {
@@ -477,7 +477,7 @@ public class MenuTests
         Assert.False(rate.gameObject.activeSelf);
     }
 
-    // ---- Job 11: music ----
+    // ---- music ----
     [Fact]
     public void Music_FollowsTheScenes_AndTheMapKeepsTheTitlesMusic()
     {
