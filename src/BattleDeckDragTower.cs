@@ -27,7 +27,7 @@ public class BattleDeckDragTower : MonoBehaviour, IBeginDragHandler, IDragHandle
 		
 		// The dragged icon is a clone of this button, moved under the root canvas and set last so
 		// it draws above everything.
-		m_DraggingIcon = (GameObject)Instantiate (gameObject);
+		m_DraggingIcon = Instantiate (gameObject);
 		// The clone's second child is hidden; the original button keeps its own.
 		m_DraggingIcon.transform.GetChild(1).gameObject.SetActive(false);
 		m_DraggingIcon.transform.SetParent (canvas.transform, false);

@@ -16,7 +16,7 @@ public class BattleDeckDragTowerHelpNew : MonoBehaviour, IBeginDragHandler, IDra
 	
 	public void OnBeginDrag(PointerEventData eventData) {
 		
-		m_DraggingIcon = (GameObject)Instantiate (gameObject);
+		m_DraggingIcon = Instantiate (gameObject);
 		m_DraggingIcon.transform.SetParent (canvas.transform, false);
 		m_DraggingIcon.transform.SetAsLastSibling ();
 		

@@ -33,7 +33,7 @@ public class BattleDeckRemoveTower : MonoBehaviour, IBeginDragHandler, IDragHand
 			return;
 		}
 		
-		m_DraggingIcon = (GameObject)Instantiate (gameObject);
+		m_DraggingIcon = Instantiate (gameObject);
 		m_DraggingIcon.transform.SetParent (canvas.transform, false);
 		m_DraggingIcon.transform.SetAsLastSibling ();
 		m_DraggingIcon.transform.GetChild(1).gameObject.SetActive(false);

@@ -165,7 +165,7 @@ public class BuildTurret : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndD
 				levelManager.BattleGold -= BuildCost;
 				isCoolDown = true;
 				
-				GameObject go = (GameObject)Instantiate(towerPre, pos, towerPre.transform.rotation);
+				GameObject go = Instantiate(towerPre, pos, towerPre.transform.rotation);
 				go.transform.localScale = towerPre.transform.localScale;
 				
 				// Building any tower finishes the battle help screen if one is open.

@@ -115,7 +115,7 @@ public class BulletGroundBomb : Bullet
 
     void PlayExplodeEffect()
     {
-        GameObject go = (GameObject)Resources.Load<GameObject>("Effects/Common/ST_a_5_exp");
+        GameObject go = Resources.Load<GameObject>("Effects/Common/ST_a_5_exp");
         Instantiate(go, transform.position, go.transform.rotation);
     }
 }

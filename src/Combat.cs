@@ -276,7 +276,7 @@ public class Combat : MonoBehaviour
     private void UpdateBloodBar()
     {
         // OrigiHealth of 0 makes this divide by zero.
-        BloodBarSlider.value = (float)Health / (float)OrigiHealth;
+        BloodBarSlider.value = (float)Health / OrigiHealth;
     }
 
     //检查目标是否在可攻击距离内

@@ -17,10 +17,10 @@ public class DebuffStun : BuffDebuff
         {
             reciever.SendMessage("Stun");
             BoxCollider collider = reciever.GetComponent<BoxCollider>();
-            GameObject prefab = (GameObject)Resources.Load<GameObject>("Effects/Common/ST_b_3_xuanyun");
+            GameObject prefab = Resources.Load<GameObject>("Effects/Common/ST_b_3_xuanyun");
             // Placed just above the target's collider top and parented to it, so it follows the
             // target and goes away with it.
-            yun = Object.Instantiate(prefab, reciever.transform.position + new Vector3(0, collider.bounds.size.y + 0.3f, -1.0f), prefab.transform.rotation, reciever.transform) as GameObject;
+            yun = Object.Instantiate(prefab, reciever.transform.position + new Vector3(0, collider.bounds.size.y + 0.3f, -1.0f), prefab.transform.rotation, reciever.transform);
             // Marker scales with target width, e.g. a 2-unit-wide collider gives scale 1.
             float scale = collider.bounds.size.x / 2;
             yun.transform.localScale = new Vector3(scale, scale, scale);

@@ -272,7 +272,7 @@ public class FightScene : UIScene
 			canvasBuyItem.SetActive(true);
 			// Price factor grows with each purchase this battle: 1.34^1 = 1.34 for the first,
 			// 1.34^2 ≈ 1.80 for the second.
-			canvasBuyItem.GetComponent<CanvasBuyItem>().BuyXiShu = Mathf.Pow(1.34f, (float)itemBuyTimes[index]);
+			canvasBuyItem.GetComponent<CanvasBuyItem>().BuyXiShu = Mathf.Pow(1.34f, itemBuyTimes[index]);
 			canvasBuyItem.GetComponent<CanvasBuyItem>().SelectItemIndex = index;
 			// Pauses while the shop is open; the buy and close callbacks resume play.
 			Time.timeScale = 0;

@@ -236,8 +236,8 @@ public class TurretControl : MonoBehaviour, IAddRange, IAddAttack, ITrap, IPoint
     /// </summary>
     public virtual void TurretSelect()
     {
-        Object pre = Resources.Load<GameObject>("Prefabs/TowerOperation");
-        GameObject go = Instantiate(pre, canvas.transform) as GameObject;
+        GameObject pre = Resources.Load<GameObject>("Prefabs/TowerOperation");
+        GameObject go = Instantiate(pre, canvas.transform);
         go.transform.SetSiblingIndex(canvas.transform.childCount - 6 >=0 ? canvas.transform.childCount - 6:0);//经过了HideAndDestory模块
         go.transform.localScale = this.transform.localScale;
         BoxCollider collider = GetComponent<BoxCollider>();
@@ -401,7 +401,7 @@ public class TurretControl : MonoBehaviour, IAddRange, IAddAttack, ITrap, IPoint
         Vector3 shootPointWithDelta = GetShootDeltaPointByAngle(angle);
         GameObject go = Instantiate((bulletPre == null ? bulletPrefab : bulletPre), 
             shootPoint + shootPointWithDelta,
-            Quaternion.Euler(0, 0, angle)) as GameObject;
+            Quaternion.Euler(0, 0, angle));
         Bullet bulletBase = go.GetComponent<Bullet>();
         bulletBase.TargetObj = targetObject;
         bulletBase.SenderObj = gameObject;
@@ -570,7 +570,7 @@ public class TurretControl : MonoBehaviour, IAddRange, IAddAttack, ITrap, IPoint
         Gizmos.DrawSphere(shootPoint,0.1f);
         for (float angle = 0; angle < 360; angle = angle + 45)
         {
-            Vector3 tempPos = GetShootStartWorldPos((float)angle);
+            Vector3 tempPos = GetShootStartWorldPos(angle);
             Gizmos.color = Color.red;
             Gizmos.DrawSphere(tempPos, 0.1f);
         }

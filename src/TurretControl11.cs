@@ -77,7 +77,7 @@ public class TurretControl11 : TurretControl
             stunBombTimer = 0;
             Vector3 bombPos = GetBombPosition();
             Vector3 startPosWithDelta = GetShootStartWorldPos(MyUtility.AngleFromTo(transform.position, bombPos));
-            bomb = Instantiate(bombPrefab, startPosWithDelta, Quaternion.identity) as GameObject;
+            bomb = Instantiate(bombPrefab, startPosWithDelta, Quaternion.identity);
             BulletGroundBomb bulletBomb = bomb.GetComponent<BulletGroundBomb>();
             bulletBomb.SenderObj = gameObject;
             bulletBomb.AttackMin = bombDamage;
@@ -110,7 +110,7 @@ public class TurretControl11 : TurretControl
             stunBombTimer1 = 0;
             Vector3 bombPos = GetBombPosition() + new Vector3(0.5f,0.5f,0);
             Vector3 startPosWithDelta = GetShootStartWorldPos(MyUtility.AngleFromTo(transform.position, bombPos));
-            bomb1 = Instantiate(bombPrefab1, startPosWithDelta, Quaternion.identity) as GameObject;
+            bomb1 = Instantiate(bombPrefab1, startPosWithDelta, Quaternion.identity);
 
             BulletGroundBomb bulletBomb = bomb1.GetComponent<BulletGroundBomb>();
             bulletBomb.SenderObj = gameObject;

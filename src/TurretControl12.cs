@@ -59,7 +59,7 @@ public class TurretControl12 : TurretControl
             stunBombTimer = 0;
             Vector3 bombPos = GetBombPosition();
             Vector3 startPosWithDelta = GetShootStartWorldPos(MyUtility.AngleFromTo(transform.position, bombPos));
-            bomb = Instantiate(bombPrefab, startPosWithDelta, Quaternion.identity) as GameObject;
+            bomb = Instantiate(bombPrefab, startPosWithDelta, Quaternion.identity);
             BulletGroundBomb bulletBomb = bomb.GetComponent<BulletGroundBomb>();
             bulletBomb.SenderObj = gameObject;
             bulletBomb.AttackMin = bombDamage;

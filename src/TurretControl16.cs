@@ -56,7 +56,7 @@ public class TurretControl16 : TurretControl
 
 			float angle = MyUtility.AngleFromTo(startPoint, endPoint);
 
-			GameObject bullet =Instantiate (bulletFullScreen, startPoint, Quaternion.Euler(new Vector3(0, 0, angle))) as GameObject;
+			GameObject bullet =Instantiate (bulletFullScreen, startPoint, Quaternion.Euler(new Vector3(0, 0, angle)));
 			BulletFullScreen bulletSelf = bullet.GetComponent<BulletFullScreen>();
 			bulletSelf.TargetObj = targetObject;
 			bulletSelf.SenderObj = this.gameObject;

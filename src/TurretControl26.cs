@@ -115,7 +115,7 @@ public class TurretControl26 : TurretControl
 		// Calculate angle.
 		float angle = MyUtility.AngleFromTo(attackPoint, targetObject.transform.position);
 		Vector3 deltaPoint = GetShootDeltaPointByAngle(angle);
-		GameObject newBulletObj =Instantiate (specialBullet, attackPoint + deltaPoint, Quaternion.Euler(new Vector3(0, 0, angle))) as GameObject;
+		GameObject newBulletObj =Instantiate (specialBullet, attackPoint + deltaPoint, Quaternion.Euler(new Vector3(0, 0, angle)));
 		Bullet newBullet = newBulletObj.GetComponent<Bullet>();
 		newBullet.TargetObj = targetObject;
 		newBullet.SenderObj = this.gameObject;

@@ -99,7 +99,7 @@ public class TurretControl6 : TurretControl
 		{
 			// The cooldown restarts when the zone appears, so with 30 CD and 10 lasting, the zone
 			// is gone for 20 seconds between uses.
-			magicArea = Instantiate(magicAreaPrefab, new Vector3(targetObject.transform.position.x, targetObject.transform.position.y, -5), Quaternion.identity) as GameObject;
+			magicArea = Instantiate(magicAreaPrefab, new Vector3(targetObject.transform.position.x, targetObject.transform.position.y, -5), Quaternion.identity);
 			areaCDTimeCounter = 0f;
 		}
 
