@@ -74,7 +74,7 @@ public class BattleDeckDragTower : MonoBehaviour, IBeginDragHandler, IDragHandle
 		}
 		
 		// A deck holds at most five towers; a drop onto a full deck only discards the icon.
-		if(Global.Instance().selectedTowerIDs.Count >= 5){
+		if(Global.Instance().selectedTowerIDs.Count >= Global.MaxSelectedTowers){
 			Destroy (m_DraggingIcon);
 			return;
 		}

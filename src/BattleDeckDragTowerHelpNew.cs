@@ -55,7 +55,7 @@ public class BattleDeckDragTowerHelpNew : MonoBehaviour, IBeginDragHandler, IDra
 		}
 		
 		// Same five-tower limit as the normal deck drag.
-		if(Global.Instance().selectedTowerIDs.Count >= 5){
+		if(Global.Instance().selectedTowerIDs.Count >= Global.MaxSelectedTowers){
 			Destroy (m_DraggingIcon);
 			return;
 		}

@@ -61,7 +61,7 @@ public class CanvasBaoXiang : UIScene, IPointerDownHandler {
 
 	void InitAllTowers(){
 		// Tower IDs 1 to 40 are sorted into quality pools; a draw from an empty pool would throw.
-		for(int i = 1; i <= 40; i++){
+		for(int i = 1; i <= Global.MaxTowerID; i++){
 			GameObject go = MyUtility.GetTowerByID(i);
 			TurretControl tc = go.GetComponent<TurretControl>();
 			

@@ -191,7 +191,7 @@ public class CanvasReadyFight : UIScene
     {
         PlayCommonBtnPressSound();
         // Five tower slots are accepted.
-        if (index < 0 || index >= 5)
+        if (index < 0 || index >= Global.MaxSelectedTowers)
         {
             return;
         }

@@ -69,7 +69,7 @@ public class HeroRoom : UIScene
 
         // Training is offered only when enough points are left for the selected skill and its
         // level is below the cap of 3.
-        if (PlayerControl.GetHeroLeftSkillPoint() >= PlayerControl.GetSkillLevelUpPoint(currSelectIndex) && PlayerControl.GetHeroSkillLevel(currSelectIndex) < 3)
+        if (PlayerControl.GetHeroLeftSkillPoint() >= PlayerControl.GetSkillLevelUpPoint(currSelectIndex) && PlayerControl.GetHeroSkillLevel(currSelectIndex) < PlayerControl.MaxHeroSkillLevel)
         {
             // A null material gives the normal look, and turning raycasts back on lets the button
             // take clicks again.

@@ -81,7 +81,7 @@ public class PlayerControl : Pathfinding2D, IDotDamage, ITrap, IStun
 	private CharacterState lastState;
 	private AudioSource audioSour;
 	[Tooltip("技能声音数组")]
-	public AudioClip[] skillAudio = new AudioClip[5];
+	public AudioClip[] skillAudio = new AudioClip[MaxHeroSkillNum];
 	public AudioClip deadClip;
 	public AudioClip normalAttackClip;
 	public AudioClip levelUpClip;

@@ -23,7 +23,7 @@ public class SagaChest : UIScene
     void InitTowerState()
     {
         // Towers with IDs 1 to 40 are listed; an ID with no matching "towerN" object is skipped.
-        for (int i = 1; i <= 40; i++)
+        for (int i = 1; i <= Global.MaxTowerID; i++)
         {
             this.UpdateSingleTower(i);
         }

@@ -95,12 +95,12 @@ public class TurretControl : MonoBehaviour, IAddRange, IAddAttack, ITrap, IPoint
     /// 炮塔8个方向上的发射点偏移值
     /// </summary>
     [Tooltip("8个方向上距离发射点的偏移位置")]
-    public Vector3[] shootDeltaPoints = new Vector3[8];
+    public Vector3[] shootDeltaPoints = new Vector3[directionNum];
     /// <summary>
     /// 八个方向上的动画名称
     /// </summary>
     [Tooltip("8个方向上的发射动画名称")]
-    public string[] shootAniNames = new string[8];
+    public string[] shootAniNames = new string[directionNum];
 
     /// <summary>
     /// 默认方向上发射点相对中心点的高度
