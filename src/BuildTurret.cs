@@ -38,8 +38,7 @@ public class BuildTurret : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndD
 	// Use this for initialization
 	void Start () {
 		
-		GameObject go = GameObject.FindWithTag("LevelManager");
-		levelManager = go.GetComponent<LevelManager>();
+		levelManager = GameObject.FindWithTag("LevelManager").GetComponent<LevelManager>();
 		
 		
 		canvas = GameObject.Find("Canvas");

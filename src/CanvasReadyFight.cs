@@ -52,8 +52,7 @@ public class CanvasReadyFight : UIScene
     {
         for (int i = 0; i < 3; i++)
         {
-            bool isItemUnlock = Global.Instance().IsItemUnlock(i);
-            if (isItemUnlock)
+            if (Global.Instance().IsItemUnlock(i))
             {
                 GameObject itemImage = itemImages[i];
                 if (Global.Instance().IsCanItemUnlockLevel(i) && !Global.Instance().HasShowItemUnlockTip(i))

@@ -160,8 +160,7 @@ public class EnemyControl : MonoBehaviour, ISlowDown, IFrozen, IDotDamage, IChan
 
     protected void Init()
     {
-        GameObject go = GameObject.FindWithTag("LevelManager");
-        levelManager = go.GetComponent<LevelManager>();
+        levelManager = GameObject.FindWithTag("LevelManager").GetComponent<LevelManager>();
 
         player = GameObject.FindWithTag("Player").GetComponent<PlayerControl>();
         audioSour = GetComponent<AudioSource>();

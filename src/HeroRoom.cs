@@ -90,8 +90,7 @@ public class HeroRoom : UIScene
             // The field name is built from the skill index, so each skill needs a matching
             // skillLevelImg field and at most five skills fit the five textSkillNeedPoint entries.
             string fieldName = "skillLevelImg" + i;
-            System.Type thisType = this.GetType();
-            System.Reflection.FieldInfo theFieldInfo = thisType.GetField(fieldName);
+            System.Reflection.FieldInfo theFieldInfo = this.GetType().GetField(fieldName);
             Image[] arrayTemp = theFieldInfo.GetValue(this) as Image[];
 
             for (int j = 0; j < arrayTemp.Length; j++)

@@ -1055,8 +1055,7 @@ public class PlayerControl : Pathfinding2D, IDotDamage, ITrap, IStun
 		{
 			return 0;
 		}
-		int willLevel = SkillsArray[index].Level + 1;
-		return willLevel;
+		return SkillsArray[index].Level + 1;
 	}
 	
 	/// <summary>

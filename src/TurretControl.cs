@@ -241,8 +241,7 @@ public class TurretControl : MonoBehaviour, IAddRange, IAddAttack, ITrap, IPoint
         go.transform.SetSiblingIndex(canvas.transform.childCount - 6 >=0 ? canvas.transform.childCount - 6:0);//经过了HideAndDestory模块
         go.transform.localScale = this.transform.localScale;
         BoxCollider collider = GetComponent<BoxCollider>();
-        Vector3 tempPoint = collider.bounds.center;
-        go.transform.position = Camera.main.WorldToScreenPoint(tempPoint);
+        go.transform.position = Camera.main.WorldToScreenPoint(collider.bounds.center);
         TowerOperation operation = go.GetComponent<TowerOperation>();
         operation.Tower = gameObject;
         operation.UpdateRange();
