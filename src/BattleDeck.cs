@@ -347,15 +347,15 @@ public class BattleDeck : UIScene
 
     public int GetSelectTowersTotalCost()
     {
-        int cost = 0;
+        int totalCost = 0;
         List<int> ids = Global.Instance().selectedTowerIDs;
         foreach (int id in ids)
         {
             GameObject towerGO = MyUtility.GetTowerByID(id);
             TurretControl towerControl = towerGO.GetComponent<TurretControl>();
-            cost += towerControl.selectCostValue;
+            totalCost += towerControl.selectCostValue;
         }
-        return cost;
+        return totalCost;
     }
 
     public void BtnArrowPress(bool isLeft)

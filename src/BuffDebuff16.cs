@@ -6,10 +6,10 @@ class BuffDebuff16 : BuffAddAttack {
     /// <summary>
     /// Adds attack range and attack percent for time seconds; End sends the matching Done messages.
     /// </summary>
-    public BuffDebuff16(float range, float damage, float time)
+    public BuffDebuff16(float range, float attackPercent, float time)
     {
         lastedTime = time;
-        addedPercent = damage;
+        addedPercent = attackPercent;
         addedRange = range;
     }
     

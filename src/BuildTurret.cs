@@ -137,10 +137,10 @@ public class BuildTurret : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndD
 		// Ray from the offset drop point, 10 pixels higher plus the 60 unit offset, tested only
 		// against layer mask 2048.
 		Ray ray = Camera.main.ScreenPointToRay(new Vector3(eventData.position.x, eventData.position.y + 10, 0) + buildDeltaPoint);
-		var sd = 2048;
-		var sd2 = 256;
+		var turretBaseMask = 2048;
+		var towerMask = 256;
 		RaycastHit hit;
-		if(Physics.Raycast(ray, out hit, Mathf.Infinity, sd)){
+		if(Physics.Raycast(ray, out hit, Mathf.Infinity, turretBaseMask)){
 			
 			string towerpath = "Prefabs/BuiltTower" + TowerID;
 			GameObject towerPre = (GameObject)Resources.Load(towerpath);
@@ -155,7 +155,7 @@ public class BuildTurret : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndD
 			RaycastHit hit2;
 			// A sphere cast forward from 5 units in front of the spot, tested against layer mask
 			// 256, finds an existing tower; the tower is built only if nothing is hit.
-			if(!Physics.SphereCast(pos + new Vector3(0, 0.2f, -5f), 0.2f, Vector3.forward, out hit2, Mathf.Infinity, sd2)){
+			if(!Physics.SphereCast(pos + new Vector3(0, 0.2f, -5f), 0.2f, Vector3.forward, out hit2, Mathf.Infinity, towerMask)){
 				MusicAndSound.Instance().PlaySound(audioSource, buildSound);
 				
 				

@@ -43,14 +43,14 @@ public class BulletFullScreen : Bullet
         {
             return;
         }
-        Combat comBat = col.gameObject.GetComponent<Combat>();
+        Combat combat = col.gameObject.GetComponent<Combat>();
 
-        if (comBat == null)
+        if (combat == null)
         {
             return;
         }
         // The same EffectList instance goes to every enemy hit, unlike the explode bullets, which
         // clone it.
-        comBat.BeHitted(SenderObj, Random.Range(AttackMin, AttackMax), DamageT, EffectList);
+        combat.BeHitted(SenderObj, Random.Range(AttackMin, AttackMax), DamageT, EffectList);
     }
 }

@@ -185,7 +185,7 @@ public class CanvasBaoXiang : UIScene, IPointerDownHandler {
 			Image image = imgs[i];
 			Image bgGlowImage = bgGlow[i];
 			
-			Image ima = image.transform.GetChild(0).GetComponent<Image>();
+			Image iconImage = image.transform.GetChild(0).GetComponent<Image>();
 			switch(tc.quality){
 				case TowerQuality.Green:
 					image.sprite = kuangGreen;
@@ -206,7 +206,7 @@ public class CanvasBaoXiang : UIScene, IPointerDownHandler {
 			}
 			
 			image.gameObject.SetActive(true);
-			ima.sprite = towerIcon.GetComponent<SpriteRenderer>().sprite;
+			iconImage.sprite = towerIcon.GetComponent<SpriteRenderer>().sprite;
 
 			// Each drawn tower, duplicates included, adds one to the stored count for that tower.
 			Global.Instance().SetTowerLeftNum(uncommonGet[i], Global.Instance().GetTowerLeftNum(uncommonGet[i]) + 1);
@@ -235,7 +235,7 @@ public class CanvasBaoXiang : UIScene, IPointerDownHandler {
 			Image image = imgs[i];
 			Image bgGlowImage = bgGlow[i];
 			
-			Image ima = image.transform.GetChild(0).GetComponent<Image>();
+			Image iconImage = image.transform.GetChild(0).GetComponent<Image>();
 			switch(tc.quality){
 				case TowerQuality.Green:
 					image.sprite = kuangGreen;
@@ -255,7 +255,7 @@ public class CanvasBaoXiang : UIScene, IPointerDownHandler {
 					break;
 			}
 			image.gameObject.SetActive(true);
-			ima.sprite = towerIcon.GetComponent<SpriteRenderer>().sprite;
+			iconImage.sprite = towerIcon.GetComponent<SpriteRenderer>().sprite;
 			
 			Global.Instance().SetTowerLeftNum(rareGet[i], Global.Instance().GetTowerLeftNum(rareGet[i]) + 1);
 		}

@@ -379,12 +379,12 @@ public class Combat : MonoBehaviour
     {
         if (TargetObject != null)
         {
-            Combat tempCombat = TargetObject.GetComponent("Combat") as Combat;
-            if (tempCombat != null)
+            Combat targetCombat = TargetObject.GetComponent("Combat") as Combat;
+            if (targetCombat != null)
             {
                 // Random.Range on ints excludes the maximum, so damage runs from attackMin to
                 // attackMax - 1.
-                tempCombat.BeHitted(this.gameObject, Random.Range(attackMin, attackMax), type, effectList);
+                targetCombat.BeHitted(this.gameObject, Random.Range(attackMin, attackMax), type, effectList);
             }
         }
         // Fires even when there is no target or it has no Combat.

@@ -15,32 +15,32 @@ public class EffectControl : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        foreach(var i in effects)
+        foreach(var entry in effects)
         {
-            i.Value.Update();
+            entry.Value.Update();
         }
         // Iterates over a copy, since removing from a dictionary while enumerating it throws.
-        foreach (var i in new Dictionary<string, BuffDebuff>(effects))
+        foreach (var entry in new Dictionary<string, BuffDebuff>(effects))
         {
-            if (i.Value.Finished)
+            if (entry.Value.Finished)
             {
-                effects.Remove(i.Key);
+                effects.Remove(entry.Key);
             }
         }
     }
 
-    public void ProcessNewEffect(List<BuffDebuff> blist)
+    public void ProcessNewEffect(List<BuffDebuff> newEffects)
     {
-        foreach(var i in blist)
+        foreach(var effect in newEffects)
         {
             // Keyed by runtime type, so a second effect of the same type refreshes the first
             // instead of stacking, and the new instance is dropped.
-            string typeName = i.GetType().FullName;
+            string typeName = effect.GetType().FullName;
             if (!effects.ContainsKey(typeName))
             {
-                effects.Add(typeName, i);
-                i.reciever = this.gameObject;
-                i.Start();
+                effects.Add(typeName, effect);
+                effect.reciever = this.gameObject;
+                effect.Start();
             }
             else
             {
@@ -51,10 +51,10 @@ public class EffectControl : MonoBehaviour
 
     public void RemoveAll()
     {
-        foreach (var i in effects)
+        foreach (var entry in effects)
         {
             // Ends every effect even if unfinished, then forgets them all.
-            i.Value.End();
+            entry.Value.End();
         }
         effects.Clear();
     }

@@ -21,7 +21,7 @@ public class EnemyControl : MonoBehaviour, ISlowDown, IFrozen, IDotDamage, IChan
     protected LevelManager levelManager;
     protected PlayerControl player;
     protected float fightReadyTime;
-    protected AudioSource audioSour;
+    protected AudioSource audioSource;
     private FightScene fightScene;
     private Canvas canvas;
     private int controlCounter;
@@ -163,7 +163,7 @@ public class EnemyControl : MonoBehaviour, ISlowDown, IFrozen, IDotDamage, IChan
         levelManager = GameObject.FindWithTag("LevelManager").GetComponent<LevelManager>();
 
         player = GameObject.FindWithTag("Player").GetComponent<PlayerControl>();
-        audioSour = GetComponent<AudioSource>();
+        audioSource = GetComponent<AudioSource>();
 
         fightScene = Camera.main.GetComponent<FightScene>();
         canvas = GameObject.Find("Canvas").GetComponent<Canvas>();
@@ -396,7 +396,7 @@ public class EnemyControl : MonoBehaviour, ISlowDown, IFrozen, IDotDamage, IChan
 
     private void PlayDeadSound()
     {
-        MusicAndSound.Instance().PlaySound(audioSour, audioSour.clip);
+        MusicAndSound.Instance().PlaySound(audioSource, audioSource.clip);
     }
 
     public void MakeEnemyReadyFight(GameObject sender)

@@ -11,19 +11,19 @@ public class EnemyControl3 : EnemyControl
     public int xiaoLangNum = 5;
     [Tooltip("召唤冷却时间")]
     public float coolDownTime = 30f;
-    private float deltaTime = 0f;
+    private float summonTimer = 0f;
     public AudioClip soundZhaoHuan;
 
     protected override void SelfUpdate()
     {
         // This timer runs in every state because SelfUpdate is called before the state dispatch,
         // but a dead or uncontrolled enemy waits to summon until it can act again.
-        deltaTime += Time.deltaTime;
-        if (deltaTime >= coolDownTime && State != CharacterState.Dead && State != CharacterState.Uncontrol)
+        summonTimer += Time.deltaTime;
+        if (summonTimer >= coolDownTime && State != CharacterState.Dead && State != CharacterState.Uncontrol)
         {
-            deltaTime = 0;
+            summonTimer = 0;
             spine.AnimationState.SetAnimation(0, "attack_2", false);
-            MusicAndSound.Instance().PlaySound(audioSour, soundZhaoHuan);
+            MusicAndSound.Instance().PlaySound(audioSource, soundZhaoHuan);
         }
     }
 

@@ -21,8 +21,8 @@ public class EnemyControl6 : EnemyControl
     bool FindTargetObject()
     {
         // Only colliders on layer 10 are considered as targets.
-        int layerM = 1 << 10;
-        RaycastHit[] hits = Physics.SphereCastAll(transform.position, combat.AlertDistance, Vector3.forward, Mathf.Infinity, layerM);
+        int layerMask = 1 << 10;
+        RaycastHit[] hits = Physics.SphereCastAll(transform.position, combat.AlertDistance, Vector3.forward, Mathf.Infinity, layerMask);
         if (hits.Length == 0)
             return false;
         foreach(var hit in hits)

@@ -228,22 +228,22 @@ public class EnemyControl8 : EnemyControl
     {
         // EffectTower works on a copy, so each turret is picked at most once. Fewer turrets than
         // effectTowerNum means all of them are trapped.
-        List<GameObject> originlTurrets = new List<GameObject>(turrets);
+        List<GameObject> remainingTurrets = new List<GameObject>(turrets);
         // Turrets sold or destroyed since the attack started are left out.
-        originlTurrets.RemoveAll(t => t == null);
+        remainingTurrets.RemoveAll(t => t == null);
 
         for (int i = 0; i < effectTowerNum; ++i)
         {
             //if there is no tower, stop casting.
 
-            if (originlTurrets.Count <= 0)
+            if (remainingTurrets.Count <= 0)
             {
                 break;
             }
 
-            int randomIndext = UnityEngine.Random.Range(0, originlTurrets.Count);
+            int randomIndex = UnityEngine.Random.Range(0, remainingTurrets.Count);
 
-            GameObject turretGo = originlTurrets[randomIndext];
+            GameObject turretGo = remainingTurrets[randomIndex];
 
 
             //play trap animation
@@ -264,7 +264,7 @@ public class EnemyControl8 : EnemyControl
             turretGo.SendMessage("ProcessNewEffect", buffDebuffs);
 
             //remove
-            originlTurrets.RemoveAt(randomIndext);
+            remainingTurrets.RemoveAt(randomIndex);
         }
     }
 

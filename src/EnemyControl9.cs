@@ -32,8 +32,8 @@ public class EnemyControl9 : EnemyControl
     /// </summary>
     bool FindTargetObject()
     {
-        int layerM = 1 << 10;
-        RaycastHit[] hits = Physics.SphereCastAll(transform.position, combat.AlertDistance, Vector3.forward, Mathf.Infinity, layerM);
+        int layerMask = 1 << 10;
+        RaycastHit[] hits = Physics.SphereCastAll(transform.position, combat.AlertDistance, Vector3.forward, Mathf.Infinity, layerMask);
         if (hits.Length == 0)
             return false;
         foreach (var hit in hits)

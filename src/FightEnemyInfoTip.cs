@@ -15,7 +15,7 @@ public class FightEnemyInfoTip : MonoBehaviour
     public Image _imageDamageType;
     public Sprite _physicalDamageIcon;
     public Sprite _magicDamageIcon;
-    UnityEngine.UI.Graphic[] rds;
+    UnityEngine.UI.Graphic[] graphics;
     private string _name;
     public string Name
     {
@@ -26,11 +26,11 @@ public class FightEnemyInfoTip : MonoBehaviour
             // same name; a missing prefab throws here.
             GameObject icon = Resources.Load<GameObject>("Prefabs/EnemyIcon/"+_name);
             GameObject enemyGo = Resources.Load<GameObject>("Prefabs/" + _name);
-            Combat cb = enemyGo.GetComponent<Combat>();
-            EnemyControl ec = enemyGo.GetComponent<EnemyControl>();
+            Combat combat = enemyGo.GetComponent<Combat>();
+            EnemyControl enemyControl = enemyGo.GetComponent<EnemyControl>();
             _icon.sprite = icon.GetComponent<SpriteRenderer>().sprite;
-            _damage.text = cb.AttackMin + "-" + cb.AttackMax;
-            switch (cb.PhysicalArmor)
+            _damage.text = combat.AttackMin + "-" + combat.AttackMax;
+            switch (combat.PhysicalArmor)
             {
                 case ArmorValueType.None:
                     _armorPhysical.text = "None" ;
@@ -45,7 +45,7 @@ public class FightEnemyInfoTip : MonoBehaviour
                     _armorPhysical.text = "Hight";
                     break;
             }
-            switch (cb.MagicArmor)
+            switch (combat.MagicArmor)
             {
                 case ArmorValueType.None:
                     _armorMagic.text = "None";
@@ -62,11 +62,11 @@ public class FightEnemyInfoTip : MonoBehaviour
             }
             // Speed below 0.7 is slow, 0.7 up to below 1.2 is normal, and 1.2 or more is fast;
             // e.g. 1.2 shows Fast.
-            if (ec.moveSpeed < 0.7f)
+            if (enemyControl.moveSpeed < 0.7f)
             {
                 _moveSpeed.text = "Slow";
             }
-            else if (ec.moveSpeed >= 0.7f && ec.moveSpeed < 1.2f)
+            else if (enemyControl.moveSpeed >= 0.7f && enemyControl.moveSpeed < 1.2f)
             {
                 _moveSpeed.text = "Normal";
             }
@@ -75,7 +75,7 @@ public class FightEnemyInfoTip : MonoBehaviour
                 _moveSpeed.text = "Fast";
             }
 
-            if (cb.DamagesType == DamageType.Physics)
+            if (combat.DamagesType == DamageType.Physics)
             {
                 _imageDamageType.sprite = _physicalDamageIcon;
             }
@@ -92,7 +92,7 @@ public class FightEnemyInfoTip : MonoBehaviour
     void Awake()
     {
         // Graphics are cached once, so children added later do not fade.
-        rds = this.GetComponentsInChildren<UnityEngine.UI.Graphic>();
+        graphics = this.GetComponentsInChildren<UnityEngine.UI.Graphic>();
     }
     void Update()
     {
@@ -101,13 +101,13 @@ public class FightEnemyInfoTip : MonoBehaviour
     public void Show(string name)
     {
         Name = name;
-        for (var i = 0; i < rds.Length; i++)
+        for (var i = 0; i < graphics.Length; i++)
         {
-            var rd = rds[i];
+            var graphic = graphics[i];
             // Stops any running fade so it cannot fight this one.
-            rd.DOKill(false);
-            rd.color = new Color(1, 1, 1, 0);
-            rd.DOFade(1, 0.4f);
+            graphic.DOKill(false);
+            graphic.color = new Color(1, 1, 1, 0);
+            graphic.DOFade(1, 0.4f);
         }
         // Showing again restarts the 3-second hide timer.
         CancelInvoke("Hide");
@@ -116,13 +116,13 @@ public class FightEnemyInfoTip : MonoBehaviour
 
     public void Hide()
     {
-        for (int i = 0; i < rds.Length; i++)
+        for (int i = 0; i < graphics.Length; i++)
         {
-            var rd = rds[i];
-            rd.DOKill(false);
+            var graphic = graphics[i];
+            graphic.DOKill(false);
             // Starts from fully opaque, so Hide snaps any half-faded tip to full first.
-            rd.color = new Color(1, 1, 1, 1);
-            rd.DOFade(0, 0.8f);
+            graphic.color = new Color(1, 1, 1, 1);
+            graphic.DOFade(0, 0.8f);
         }
 
     }

@@ -15,7 +15,7 @@ public class FightMinBingInfoTip : MonoBehaviour
     public Image _imageDamageType;
     public Sprite _physicalDamageIcon;
     public Sprite _magicDamageIcon;
-    UnityEngine.UI.Graphic[] rds;
+    UnityEngine.UI.Graphic[] graphics;
     private string _name;
     public string Name
     {
@@ -25,12 +25,12 @@ public class FightMinBingInfoTip : MonoBehaviour
             // Needs a prefab under Prefabs/MinBingIcon and the unit prefab under Prefabs with the
             // same name.
             GameObject icon = Resources.Load<GameObject>("Prefabs/MinBingIcon/" + _name);
-            GameObject enemyGo = Resources.Load<GameObject>("Prefabs/" + _name);
-            Combat cb = enemyGo.GetComponent<Combat>();
-            MinBingControl ec = enemyGo.GetComponent<MinBingControl>();
+            GameObject minBingGo = Resources.Load<GameObject>("Prefabs/" + _name);
+            Combat combat = minBingGo.GetComponent<Combat>();
+            MinBingControl minBingControl = minBingGo.GetComponent<MinBingControl>();
             _icon.sprite = icon.GetComponent<SpriteRenderer>().sprite;
-            _damage.text = cb.AttackMin + "-" + cb.AttackMax;
-            switch (cb.PhysicalArmor)
+            _damage.text = combat.AttackMin + "-" + combat.AttackMax;
+            switch (combat.PhysicalArmor)
             {
                 case ArmorValueType.None:
                     _armorPhysical.text = "None";
@@ -45,7 +45,7 @@ public class FightMinBingInfoTip : MonoBehaviour
                     _armorPhysical.text = "Hight";
                     break;
             }
-            switch (cb.MagicArmor)
+            switch (combat.MagicArmor)
             {
                 case ArmorValueType.None:
                     _armorMagic.text = "None";
@@ -61,11 +61,11 @@ public class FightMinBingInfoTip : MonoBehaviour
                     break;
             }
             // Below 0.7 is slow, below 1.2 normal, else fast.
-            if (ec.moveSpeed < 0.7f)
+            if (minBingControl.moveSpeed < 0.7f)
             {
                 _moveSpeed.text = "Slow";
             }
-            else if (ec.moveSpeed >= 0.7f && ec.moveSpeed < 1.2f)
+            else if (minBingControl.moveSpeed >= 0.7f && minBingControl.moveSpeed < 1.2f)
             {
                 _moveSpeed.text = "Normal";
             }
@@ -74,7 +74,7 @@ public class FightMinBingInfoTip : MonoBehaviour
                 _moveSpeed.text = "Fast";
             }
 
-            if (cb.DamagesType == DamageType.Physics)
+            if (combat.DamagesType == DamageType.Physics)
             {
                 _imageDamageType.sprite = _physicalDamageIcon;
             }
@@ -90,7 +90,7 @@ public class FightMinBingInfoTip : MonoBehaviour
     }
     void Awake()
     {
-        rds = this.GetComponentsInChildren<UnityEngine.UI.Graphic>();
+        graphics = this.GetComponentsInChildren<UnityEngine.UI.Graphic>();
     }
     void Update()
     {
@@ -99,12 +99,12 @@ public class FightMinBingInfoTip : MonoBehaviour
     public void Show(string name)
     {
         Name = name;
-        for (var i = 0; i < rds.Length; i++)
+        for (var i = 0; i < graphics.Length; i++)
         {
-            var rd = rds[i];
-            rd.DOKill(false);
-            rd.color = new Color(1, 1, 1, 0);
-            rd.DOFade(1, 0.4f);
+            var graphic = graphics[i];
+            graphic.DOKill(false);
+            graphic.color = new Color(1, 1, 1, 0);
+            graphic.DOFade(1, 0.4f);
         }
         // Repeated Show calls push the hide back to 3 seconds after the latest call.
         CancelInvoke("Hide");
@@ -113,13 +113,13 @@ public class FightMinBingInfoTip : MonoBehaviour
 
     public void Hide()
     {
-        for (int i = 0; i < rds.Length; i++)
+        for (int i = 0; i < graphics.Length; i++)
         {
-            var rd = rds[i];
+            var graphic = graphics[i];
             // Kills the fade-in so the fade-out starts cleanly.
-            rd.DOKill(false);
-            rd.color = new Color(1, 1, 1, 1);
-            rd.DOFade(0, 0.8f);
+            graphic.DOKill(false);
+            graphic.color = new Color(1, 1, 1, 1);
+            graphic.DOFade(0, 0.8f);
         }
 
     }

@@ -10,16 +10,16 @@ public class FightSceneGround : MonoBehaviour, IPointerDownHandler, IPointerUpHa
 	private Vector3 minPos;
 	private Vector3 maxPos;
 
-	private float designWidth = 16f;
+	private float designHalfWidth = 16f;
 	private Vector2 downPos = new Vector2();
 	void Start()
 	{
 		player = GameObject.FindWithTag("Player");
-		var widtho2 = Camera.main.orthographicSize * Camera.main.aspect;
+		var halfViewWidth = Camera.main.orthographicSize * Camera.main.aspect;
 		// Camera x is clamped so the view stays inside a 32-unit-wide area: the limit is 16 minus
 		// half the visible width.
-		minPos = new Vector3(-(designWidth - widtho2), Camera.main.transform.position.y, Camera.main.transform.position.z);
-		maxPos = new Vector3(designWidth - widtho2, Camera.main.transform.position.y, Camera.main.transform.position.z);
+		minPos = new Vector3(-(designHalfWidth - halfViewWidth), Camera.main.transform.position.y, Camera.main.transform.position.z);
+		maxPos = new Vector3(designHalfWidth - halfViewWidth, Camera.main.transform.position.y, Camera.main.transform.position.z);
 	}
 
 	void Update()

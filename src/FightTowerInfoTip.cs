@@ -11,7 +11,7 @@ public class FightTowerInfoTip : MonoBehaviour {
 	public Text _soldGold;
 	public Text _attackSpeed;
 
-	private Graphic[] rds;
+	private Graphic[] graphics;
 
 	private string _name;
 
@@ -46,7 +46,7 @@ public class FightTowerInfoTip : MonoBehaviour {
 	void Awake()
 	{
 		// Graphics are collected once, so children added later are not faded.
-		rds = this.GetComponentsInChildren<Graphic>();
+		graphics = this.GetComponentsInChildren<Graphic>();
 	}
 
 	void Update () {
@@ -56,14 +56,14 @@ public class FightTowerInfoTip : MonoBehaviour {
 	public void Show(string name)
 	{
 		Name = name;
-		for(int i = 0; i < rds.Length; i++)
+		for(int i = 0; i < graphics.Length; i++)
 		{
-			Graphic rd = rds[i];
+			Graphic graphic = graphics[i];
 			// Running tweens are killed first so a fade-out in progress cannot fight the new
 			// fade-in.
-			rd.DOKill();
-			rd.color = new Color(1,1,1,0);
-			rd.DOFade(1, 0.4f);
+			graphic.DOKill();
+			graphic.color = new Color(1,1,1,0);
+			graphic.DOFade(1, 0.4f);
 		}
 		// Clicking again restarts the 3-second timer instead of stacking Hide calls.
 		CancelInvoke("Hide");
@@ -72,12 +72,12 @@ public class FightTowerInfoTip : MonoBehaviour {
 
 	public void Hide()
 	{
-		for(int i = 0; i < rds.Length; i++)
+		for(int i = 0; i < graphics.Length; i++)
 		{
-			Graphic rd = rds[i];
-			rd.DOKill();
-			rd.color = new Color(1,1,1,1);
-			rd.DOFade(0, 0.8f);
+			Graphic graphic = graphics[i];
+			graphic.DOKill();
+			graphic.color = new Color(1,1,1,1);
+			graphic.DOFade(0, 0.8f);
 		}
 	}
 }

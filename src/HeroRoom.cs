@@ -91,19 +91,19 @@ public class HeroRoom : UIScene
             // skillLevelImg field and at most five skills fit the five textSkillNeedPoint entries.
             string fieldName = "skillLevelImg" + i;
             System.Reflection.FieldInfo theFieldInfo = this.GetType().GetField(fieldName);
-            Image[] arrayTemp = theFieldInfo.GetValue(this) as Image[];
+            Image[] levelImages = theFieldInfo.GetValue(this) as Image[];
 
-            for (int j = 0; j < arrayTemp.Length; j++)
+            for (int j = 0; j < levelImages.Length; j++)
             {
                 // The first Level images are shown and the rest hidden; level 2 shows images 0 and
                 // 1.
                 if (j < skills[i].Level)
                 {
-                    arrayTemp[j].gameObject.SetActive(true);
+                    levelImages[j].gameObject.SetActive(true);
                 }
                 else
                 {
-                    arrayTemp[j].gameObject.SetActive(false);
+                    levelImages[j].gameObject.SetActive(false);
                 }
             }
             textSkillNeedPoint[i].text = PlayerControl.GetSkillLevelUpPoint(i).ToString();

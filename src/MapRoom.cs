@@ -119,9 +119,9 @@ public class MapRoom : UIScene
     }
 
     /// <summary>
-    /// num is 1-based: it is the page number and is compared with index + 1.
+    /// pageNumber is 1-based and is compared with index + 1.
     /// </summary>
-    private void UpdateMapPanel(int num)
+    private void UpdateMapPanel(int pageNumber)
     {
         //更新地图周围的状态
         if (this.maps != null)
@@ -129,7 +129,7 @@ public class MapRoom : UIScene
             for (int i = 0; i < this.maps.Length; i++)
             {
                 //设置渐变效果
-                if (i == num - 1)
+                if (i == pageNumber - 1)
                 {
                     // Running fades are killed first so a fast switch does not leave an old fade
                     // finishing over the new one.
@@ -159,7 +159,7 @@ public class MapRoom : UIScene
         {
             for (int i = 0; i < this.juanZhouBtns.Length; i++)
             {
-                if (i == num - 1)
+                if (i == pageNumber - 1)
                 {
                     this.juanZhouBtns[i].sprite = juanZhouSelected;
                 }

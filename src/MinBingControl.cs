@@ -38,7 +38,7 @@ public class MinBingControl : Pathfinding2D, IPointerClickHandler
 
 
 	private FightScene fightScene;
-	private AudioSource audioSour;
+	private AudioSource audioSource;
 	private Vector3 moveOri;
 	private float moveRange;
 	private Vector3 concentratedPosition;//集结点
@@ -127,7 +127,7 @@ public class MinBingControl : Pathfinding2D, IPointerClickHandler
 		// The dead callback is registered in Awake so a soldier killed before Start still switches
 		// to Dead.
 		combat.AddDeadCallBack(DeadCb);
-		audioSour = GetComponent<AudioSource>();
+		audioSource = GetComponent<AudioSource>();
 		fightScene = Camera.main.GetComponent<FightScene>();
 	}
 
@@ -341,18 +341,18 @@ public class MinBingControl : Pathfinding2D, IPointerClickHandler
 	{
 		// Only colliders on layer 9 are considered as enemies.
 		int layerMask = 1 << 9;
-		RaycastHit[] raycastHit = Physics.SphereCastAll(transform.position, combat.AlertDistance, Vector3.forward, Mathf.Infinity, layerMask);
+		RaycastHit[] hits = Physics.SphereCastAll(transform.position, combat.AlertDistance, Vector3.forward, Mathf.Infinity, layerMask);
 
-		if (raycastHit.Length == 0)
+		if (hits.Length == 0)
 		{
 			return false;
 		}
 		else
 		{
 			int targetIndex = -1;
-			for (int i = 0; i < raycastHit.Length; i++)
+			for (int i = 0; i < hits.Length; i++)
 			{
-				GameObject go = raycastHit[i].collider.gameObject;
+				GameObject go = hits[i].collider.gameObject;
 				EnemyControl control = go.GetComponent<EnemyControl>();
 				if (control != null)
 				{
@@ -374,7 +374,7 @@ public class MinBingControl : Pathfinding2D, IPointerClickHandler
 			{
 				return false;
 			}
-			combat.TargetObject = raycastHit[targetIndex].collider.gameObject;
+			combat.TargetObject = hits[targetIndex].collider.gameObject;
 			return true;
 		}
 	}
@@ -424,7 +424,7 @@ public class MinBingControl : Pathfinding2D, IPointerClickHandler
 	/// </summary>
 	protected void PlayNormalAttackSound()
 	{
-		MusicAndSound.Instance().PlaySound(audioSour, normalAttackClip);
+		MusicAndSound.Instance().PlaySound(audioSource, normalAttackClip);
 	}
 
 	#endregion

@@ -23,9 +23,9 @@ public class MinBingControl1:MinBingControl
             // 重击
             if (Random.value <= 0.3)
             {
-                BuffDebuff buff2 = new BuffDebuff1(1f, 75, 5f);
-                buff2.caster = gameObject;
-                buffs.Add(buff2);
+                BuffDebuff dotBuff = new BuffDebuff1(1f, 75, 5f);
+                dotBuff.caster = gameObject;
+                buffs.Add(dotBuff);
             }
 
             //双倍的伤害

@@ -19,9 +19,9 @@ public class MinBingControl3:MinBingControl
             if (Random.value <= 0.2)
             {
                 List<BuffDebuff> buffs = new List<BuffDebuff>();
-                BuffDebuff buff3 = new BuffDebuff3(1.5f);
-                buff3.caster = gameObject;
-                buffs.Add(buff3);
+                BuffDebuff stunBuff = new BuffDebuff3(1.5f);
+                stunBuff.caster = gameObject;
+                buffs.Add(stunBuff);
                 combat.Hit(combat.AttackMin, combat.AttackMax, combat.DamagesType, buffs);
             }
             else

@@ -66,11 +66,11 @@ public static class MyUtility
     /// </summary>
     public static bool IsPointerOverUIObject(Canvas canvas, Vector3 screenPosition)
     {
-        GraphicRaycaster gr = canvas.GetComponent<GraphicRaycaster>();
-        PointerEventData pd = new PointerEventData(EventSystem.current);
-        pd.position = new Vector2(screenPosition.x, screenPosition.y);
-        List<RaycastResult> list = new List<RaycastResult>();
-        gr.Raycast(pd, list);
-        return list.Count > 0;
+        GraphicRaycaster raycaster = canvas.GetComponent<GraphicRaycaster>();
+        PointerEventData eventData = new PointerEventData(EventSystem.current);
+        eventData.position = new Vector2(screenPosition.x, screenPosition.y);
+        List<RaycastResult> results = new List<RaycastResult>();
+        raycaster.Raycast(eventData, results);
+        return results.Count > 0;
     }
 }

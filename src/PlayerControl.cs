@@ -79,7 +79,7 @@ public class PlayerControl : Pathfinding2D, IDotDamage, ITrap, IStun
 	private LevelManager levelManager;
 	private int normalAniTrackIndex;
 	private CharacterState lastState;
-	private AudioSource audioSour;
+	private AudioSource audioSource;
 	[Tooltip("技能声音数组")]
 	public AudioClip[] skillAudio = new AudioClip[MaxHeroSkillNum];
 	public AudioClip deadClip;
@@ -255,8 +255,8 @@ public class PlayerControl : Pathfinding2D, IDotDamage, ITrap, IStun
 
 	void Awake()
 	{
-		GameObject oj = GameObject.FindGameObjectWithTag("MainCamera");
-		cam = oj.GetComponent<Camera>();
+		GameObject cameraObj = GameObject.FindGameObjectWithTag("MainCamera");
+		cam = cameraObj.GetComponent<Camera>();
 		spine = GetComponent("SkeletonAnimation") as Spine.Unity.SkeletonAnimation;
 		combat = GetComponent("Combat") as Combat;
 		// The callback is registered in Awake so a death during the first frame still reaches
@@ -274,14 +274,14 @@ public class PlayerControl : Pathfinding2D, IDotDamage, ITrap, IStun
 		combat.Health = GetHeroHealth();
 		combat.AttackMin = GetHeroMinDamage();
 		combat.AttackMax = GetHeroMaxDamage();
-		audioSour = GetComponent<AudioSource>();
+		audioSource = GetComponent<AudioSource>();
 		foreach (var s in SkillsArray)
 		{
 			s.Start(this);
 		}
 		// 找到关卡管理者
-		GameObject oj = GameObject.FindWithTag("LevelManager");
-		levelManager = oj.GetComponent<LevelManager>();
+		GameObject levelManagerObj = GameObject.FindWithTag("LevelManager");
+		levelManager = levelManagerObj.GetComponent<LevelManager>();
 		if (levelManager.endPoints != null && levelManager.endPoints.Length > 0)
 		{
 			// The hero spawns at the first end point, which the level must define for this to
@@ -299,22 +299,22 @@ public class PlayerControl : Pathfinding2D, IDotDamage, ITrap, IStun
 		{
 			return;
 		}
-		MusicAndSound.Instance().PlaySound(audioSour, skillAudio[index]);
+		MusicAndSound.Instance().PlaySound(audioSource, skillAudio[index]);
 	}
 
 	public void PlayDeadSound()
 	{
-		MusicAndSound.Instance().PlaySound(audioSour, deadClip);
+		MusicAndSound.Instance().PlaySound(audioSource, deadClip);
 	}
 
 	public void PlayLevelUpSound()
 	{
-		MusicAndSound.Instance().PlaySound(audioSour, levelUpClip);
+		MusicAndSound.Instance().PlaySound(audioSource, levelUpClip);
 	}
 
 	public void PlayNormalAttackSound()
 	{
-		MusicAndSound.Instance().PlaySound(audioSour, normalAttackClip);
+		MusicAndSound.Instance().PlaySound(audioSource, normalAttackClip);
 	}
 
 	public void PlayerMove(PointerEventData eventData)
@@ -469,10 +469,10 @@ public class PlayerControl : Pathfinding2D, IDotDamage, ITrap, IStun
 						{
 							this.State = CharacterState.Fighting;
 							// 设置翻转
-							Spine.Unity.SkeletonAnimation ta = this.combat.TargetObject.GetComponent<Spine.Unity.SkeletonAnimation>();
+							Spine.Unity.SkeletonAnimation targetSkeleton = this.combat.TargetObject.GetComponent<Spine.Unity.SkeletonAnimation>();
 							// The hero faces opposite to the enemy's facing, so both look at each
 							// other.
-							if (ta.skeleton.FlipX)
+							if (targetSkeleton.skeleton.FlipX)
 							{
 								this.spine.skeleton.FlipX = false;
 							}
@@ -584,8 +584,8 @@ public class PlayerControl : Pathfinding2D, IDotDamage, ITrap, IStun
 
 	private bool TargetEnemyIsChange()
 	{
-		EnemyControl ec = this.combat.TargetObject.GetComponent<EnemyControl>();
-		if (ec != null && ec.State == CharacterState.Change)
+		EnemyControl enemyControl = this.combat.TargetObject.GetComponent<EnemyControl>();
+		if (enemyControl != null && enemyControl.State == CharacterState.Change)
 		{
 			return true;
 		}
@@ -600,22 +600,22 @@ public class PlayerControl : Pathfinding2D, IDotDamage, ITrap, IStun
 	{
 		// 检测所有能战斗的对象
 		int layerMask = 512;
-		RaycastHit[] hitInfo = Physics.SphereCastAll(transform.position, this.combat.AlertDistance, 
+		RaycastHit[] hits = Physics.SphereCastAll(transform.position, this.combat.AlertDistance, 
 			Vector3.forward, float.PositiveInfinity, layerMask);
-		if (hitInfo.Length == 0)
+		if (hits.Length == 0)
 		{
 			return false;
 		}
 		// 遍历每一个碰撞到的对象，寻找敌人
-		foreach (var h in hitInfo)
+		foreach (var h in hits)
 		{
 			GameObject enemy = h.collider.gameObject;
 		
 			// 检测是否是敌人，并且活着
-			EnemyControl ca = enemy.GetComponent<EnemyControl>();
+			EnemyControl enemyControl = enemy.GetComponent<EnemyControl>();
 			// characterType and attackType are flags: the target qualifies when they share a bit,
 			// e.g. Ground vs Ground.
-			if (ca != null && ((int) ca.characterType & (int) attackType) > 0 && enemy.GetComponent<Combat>().Health > 0)
+			if (enemyControl != null && ((int) enemyControl.characterType & (int) attackType) > 0 && enemy.GetComponent<Combat>().Health > 0)
 			{
 				this.combat.TargetObject = enemy;
 				return true;
@@ -657,8 +657,8 @@ public class PlayerControl : Pathfinding2D, IDotDamage, ITrap, IStun
 		{
 			return;
 		}
-		EnemyControl ca = tar.GetComponent<EnemyControl>();
-		if (ca != null && ((int) ca.characterType & (int) attackType) > 0 && tar.GetComponent<Combat>().Health > 0)
+		EnemyControl enemyControl = tar.GetComponent<EnemyControl>();
+		if (enemyControl != null && ((int) enemyControl.characterType & (int) attackType) > 0 && tar.GetComponent<Combat>().Health > 0)
 		{
 			this.combat.TargetObject = tar;
 			this.State = CharacterState.DirectlyGotoTarget;
@@ -893,8 +893,8 @@ public class PlayerControl : Pathfinding2D, IDotDamage, ITrap, IStun
 		{
 			return 1;
 		}
-		int ne = LevelExps[PlayerLevel] - LevelExps[PlayerLevel - 1];
-		return (float)PlayerCurrExp / ne;
+		int levelExpGap = LevelExps[PlayerLevel] - LevelExps[PlayerLevel - 1];
+		return (float)PlayerCurrExp / levelExpGap;
 	}
 
 	/// <summary>
@@ -939,18 +939,18 @@ public class PlayerControl : Pathfinding2D, IDotDamage, ITrap, IStun
 		}
 		PlayerCurrExp += value;
 		int levelUp = 0;
-		int ne = LevelExps[PlayerLevel] - LevelExps[PlayerLevel - 1];
+		int levelExpGap = LevelExps[PlayerLevel] - LevelExps[PlayerLevel - 1];
 		// 升级
-		while (PlayerLevel < MaxHeroLevel && PlayerCurrExp >= ne)
+		while (PlayerLevel < MaxHeroLevel && PlayerCurrExp >= levelExpGap)
 		{
 			levelUp++;
-			PlayerCurrExp -= ne;
+			PlayerCurrExp -= levelExpGap;
 			PlayerLevel++;
 			// At max level the last gap is kept, and the loop ends on PlayerLevel, so leftover exp
 			// stays stored.
 			if (PlayerLevel < MaxHeroLevel)
 			{
-				ne = LevelExps[PlayerLevel] - LevelExps[PlayerLevel - 1];
+				levelExpGap = LevelExps[PlayerLevel] - LevelExps[PlayerLevel - 1];
 			}
 		}
 		if (levelUp > 0)
@@ -971,17 +971,17 @@ public class PlayerControl : Pathfinding2D, IDotDamage, ITrap, IStun
 		if (!isShow)
 		{
 			// 第一次升级，提示玩家新手帮助信息
-			GameObject lvelUpHelpObj = Resources.Load<GameObject>("Prefabs/CanvasLevelUpHelp");
-			Instantiate(lvelUpHelpObj);
+			GameObject levelUpHelpPrefab = Resources.Load<GameObject>("Prefabs/CanvasLevelUpHelp");
+			Instantiate(levelUpHelpPrefab);
 			PlayerPrefs.SetInt("LevelUpHelpShow", 1);
 		}
 	}
 
 	private void PlayLevelUpEffect()
 	{
-		GameObject effcObj = Resources.Load<GameObject>("Effects/Common/guowang_attack_6");
-		GameObject ob = Instantiate(effcObj, this.transform.position, Quaternion.identity, this.transform);
-		Destroy(ob, 2f);
+		GameObject levelUpEffectPrefab = Resources.Load<GameObject>("Effects/Common/guowang_attack_6");
+		GameObject levelUpEffect = Instantiate(levelUpEffectPrefab, this.transform.position, Quaternion.identity, this.transform);
+		Destroy(levelUpEffect, 2f);
 	}
 
 	/// <summary>

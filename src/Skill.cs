@@ -95,7 +95,7 @@ public class Skill0 : Skill
 {
 	private float coolDownTime;
 	private bool isHealthState;
-	private float deltaTime;
+	private float healTickTimer;
 	private int haveHealthTimes;
 	private GameObject effObj;
 	
@@ -143,11 +143,11 @@ public class Skill0 : Skill
 				}
 				return false;
 			}
-			this.deltaTime += Time.deltaTime;
+			this.healTickTimer += Time.deltaTime;
 			// 没治疗到底
-			if (this.deltaTime >= time / healthTimes && this.haveHealthTimes < healthTimes)
+			if (this.healTickTimer >= time / healthTimes && this.haveHealthTimes < healthTimes)
 			{
-				this.deltaTime = 0;
+				this.healTickTimer = 0;
 				this.player.PlayerCombat.Health = 
 					this.player.PlayerCombat.Health + 
 					(int)(this.player.PlayerCombat.OrigiHealth * this.percents[Level - 1] / healthTimes) ;
@@ -246,15 +246,15 @@ public class Skill1 : Skill
 		// A mirrored effect prefab is used when the hero faces left.
 		if (this.player.Skeleton.Skeleton.FlipX)
 		{
-			GameObject ob = Resources.Load<GameObject>("Effects/Common/js/guowang_attack_2_L");
-			GameObject og = Instantiate(ob, this.player.transform.position, Quaternion.identity);
-			Destroy(og, 2f);
+			GameObject prefab = Resources.Load<GameObject>("Effects/Common/js/guowang_attack_2_L");
+			GameObject effect = Instantiate(prefab, this.player.transform.position, Quaternion.identity);
+			Destroy(effect, 2f);
 		}
 		else
 		{
-			GameObject ob = Resources.Load<GameObject>("Effects/Common/guowang_attack_2");
-			GameObject og = Instantiate(ob, this.player.transform.position, Quaternion.identity);
-			Destroy(og, 2f);
+			GameObject prefab = Resources.Load<GameObject>("Effects/Common/guowang_attack_2");
+			GameObject effect = Instantiate(prefab, this.player.transform.position, Quaternion.identity);
+			Destroy(effect, 2f);
 		}
 		this.player.PlaySkillSound(1);
 	}

@@ -103,16 +103,16 @@ public class Skill2 : Skill
         // Only layer 9 is hit; the cast points along +z with no length limit, so anything
         // overlapping the sphere or lying ahead of it in z is returned.
         RaycastHit[] hits = Physics.SphereCastAll(player.transform.position, range, Vector3.forward, Mathf.Infinity, mask);
-        foreach(var i in hits)
+        foreach(var hit in hits)
         {
             // Each target gets its own new stun instance, since EffectControl stores the instance
             // it receives and gives it that target as reciever.
-            List<BuffDebuff> bs = new List<BuffDebuff>();
-            BuffDebuffSkill2 d1 = new BuffDebuffSkill2(stunTime[Level - 1]);
-            bs.Add(d1);
-            d1.caster = player.gameObject;
+            List<BuffDebuff> effectList = new List<BuffDebuff>();
+            BuffDebuffSkill2 stun = new BuffDebuffSkill2(stunTime[Level - 1]);
+            effectList.Add(stun);
+            stun.caster = player.gameObject;
             // Every hit on layer 9 must carry a Combat component, or this throws.
-            i.collider.gameObject.GetComponent<Combat>().BeHitted(player.gameObject, damages[Level - 1], player.PlayerCombat.DamagesType, bs);
+            hit.collider.gameObject.GetComponent<Combat>().BeHitted(player.gameObject, damages[Level - 1], player.PlayerCombat.DamagesType, effectList);
         }
         player.AfterUseSkill();
     }

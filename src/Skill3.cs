@@ -111,10 +111,10 @@ public class Skill3 : Skill
         {
             hits = Physics.BoxCastAll(player.transform.position + new Vector3(range, distance, 0), new Vector3(range, distance / 2, 0), Vector3.forward, Quaternion.identity, Mathf.Infinity, mask);
         }
-        foreach (var i in hits)
+        foreach (var hit in hits)
         {
             // Carries no effect list, so this skill applies no buffs or debuffs.
-            i.collider.gameObject.GetComponent<Combat>().BeHitted(player.gameObject, damages[Level - 1], player.PlayerCombat.DamagesType);
+            hit.collider.gameObject.GetComponent<Combat>().BeHitted(player.gameObject, damages[Level - 1], player.PlayerCombat.DamagesType);
         }
         player.AfterUseSkill();
     }

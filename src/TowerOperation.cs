@@ -115,10 +115,10 @@ public class TowerOperation : MonoBehaviour
         Destroy(Tower);
 
         //飞出金币提示 金币 -
-        Vector3 localpos = Camera.main.WorldToScreenPoint(Tower.transform.position);
-        GameObject buildTipPerfab = Resources.Load<GameObject>("Effects/Common/GoldCoin");
-        GameObject buildTipGO = GameObject.Instantiate(buildTipPerfab, localpos, buildTipPerfab.transform.rotation, canvas.transform);
-        buildTipGO.transform.GetChild(0).GetChild(0).GetComponent<Text>().text = "+" + addNum;
+        Vector3 screenPos = Camera.main.WorldToScreenPoint(Tower.transform.position);
+        GameObject coinTipPrefab = Resources.Load<GameObject>("Effects/Common/GoldCoin");
+        GameObject coinTipGO = GameObject.Instantiate(coinTipPrefab, screenPos, coinTipPrefab.transform.rotation, canvas.transform);
+        coinTipGO.transform.GetChild(0).GetChild(0).GetComponent<Text>().text = "+" + addNum;
     }
 
     public void BtnConstrated()

@@ -131,7 +131,7 @@ public class TurretControl : MonoBehaviour, IAddRange, IAddAttack, ITrap, IPoint
     protected float deltaTime;
     protected SkeletonAnimation spine;
     protected GameObject canvas;
-    protected AudioSource audioSour;
+    protected AudioSource audioSource;
     protected bool isAttackAble = true;
     private FightScene fightScene;
     private const int directionNum=8;
@@ -152,7 +152,7 @@ public class TurretControl : MonoBehaviour, IAddRange, IAddAttack, ITrap, IPoint
     {
         spine = GetComponent<SkeletonAnimation>();
         canvas = GameObject.Find("Canvas");
-        audioSour = GetComponent<AudioSource>();
+        audioSource = GetComponent<AudioSource>();
         deltaTime = attackSpeed;
         fightScene = Camera.main.GetComponent<FightScene>();
     }
@@ -192,18 +192,18 @@ public class TurretControl : MonoBehaviour, IAddRange, IAddAttack, ITrap, IPoint
                 Mathf.Infinity, layermask);
             foreach (RaycastHit hit in hits)
             {
-                GameObject temp = hit.collider.gameObject;
+                GameObject candidate = hit.collider.gameObject;
                 //判断是否可被攻击类型
-                if (!CheckCanAttackObj(temp))
+                if (!CheckCanAttackObj(candidate))
                 {
                     continue;
                 }
                 //优先判断塔的类型，是攻击对地单位，空地单位，还是两者都可以，
-                if (!CheckAttackType(temp))
+                if (!CheckAttackType(candidate))
                 {
                     continue;
                 }
-                targetObject = temp;
+                targetObject = candidate;
                 break;
             }
         }
@@ -343,7 +343,7 @@ public class TurretControl : MonoBehaviour, IAddRange, IAddAttack, ITrap, IPoint
     /// </summary>
     protected void PlayShootSound()
     {
-        MusicAndSound.Instance().PlaySound(audioSour, audioSour.clip);
+        MusicAndSound.Instance().PlaySound(audioSource, audioSource.clip);
     }
     /// <summary>
     /// 计算此塔发射点和目标点的角度
@@ -423,13 +423,13 @@ public class TurretControl : MonoBehaviour, IAddRange, IAddAttack, ITrap, IPoint
         RaycastHit[] hits = Physics.SphereCastAll(transform.position, attackDistance, Vector3.forward,
             Mathf.Infinity, layermask);
         Vector3 ret = Vector3.zero;
-        float temp = float.MaxValue;
+        float minDistance = float.MaxValue;
         foreach (RaycastHit hit in hits)
         {
             float distance = Vector3.Distance(transform.position, hit.collider.gameObject.transform.position);
-            if (distance < temp)
+            if (distance < minDistance)
             {
-                temp = distance;
+                minDistance = distance;
                 ret = hit.collider.gameObject.transform.position;
             }
         }

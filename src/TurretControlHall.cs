@@ -98,7 +98,7 @@ public class TurretControlHall : TurretControl
         // Every hit on layer 12 is compared by the hit object's own position, not the hit point,
         // and the nearest one wins; with no hits the result is Vector3.zero.
         RaycastHit[] hits = Physics.SphereCastAll(transform.position, attackDistance, Vector3.forward, float.PositiveInfinity, layerMask);
-        Vector3 botPos = Vector3.zero;
+        Vector3 bornPos = Vector3.zero;
         float minDis = float.MaxValue;
         foreach(var hit in hits)
         {
@@ -106,10 +106,10 @@ public class TurretControlHall : TurretControl
             if (dis < minDis)
             {
                 minDis = dis;
-                botPos = hit.collider.gameObject.transform.position;
+                bornPos = hit.collider.gameObject.transform.position;
             }
         }
-        return botPos;
+        return bornPos;
     }
 
     void ProduceMinBingDelay(int index)
