@@ -55,7 +55,7 @@ public class Bullet : MonoBehaviour
             {
                 float angle = MyUtility.AngleFromTo(transform.position, targetPosition);
                 transform.rotation = Quaternion.Euler(0, 0, angle);
-                // Speed scales by frame time, so the step size does not depend on frame rate.
+                // Speed scales by frame time, so the distance covered per second does not depend on frame rate.
                 transform.position = Vector3.MoveTowards(transform.position, targetPosition, Time.deltaTime * BulletSpeed);
             }
         }

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Homing bullet that stays in place for 0.5 s after hitting, e.g. so a hit animation can play.
+/// Homing bullet that keeps following its target for 0.5 s after hitting, e.g. so a hit animation can play.
 /// </summary>
 [RequireComponent(typeof(BoxCollider))]
 [RequireComponent(typeof(Rigidbody))]

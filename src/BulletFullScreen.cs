@@ -34,7 +34,7 @@ public class BulletFullScreen : Bullet
 
     void OnTriggerEnter(Collider col)
     {
-        // The ingore list is only read here, so this check passes nothing.
+        // The ingore list is never filled, so this check never returns early.
         if (ingoreList.Contains(col.gameObject))
         {
             return;

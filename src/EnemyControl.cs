@@ -72,7 +72,7 @@ public class EnemyControl : MonoBehaviour, ISlowDown, IFrozen, IDotDamage, IChan
 
         // Setting the same state again skips the lastState update but still restarts the
         // animation. FightReady is refused while lockFightReady is set. Uncontrol, Change,
-        // Fighting and Reached leave the animation untouched.
+        // Fighting, FightMoving and Reached leave the animation untouched.
         protected set
         {
             if (value != state)
@@ -475,8 +475,8 @@ public class EnemyControl : MonoBehaviour, ISlowDown, IFrozen, IDotDamage, IChan
         {
             return;
         }
-        // A slowPercent of exactly 1 drops the speed to 0 here, and dividing 0 by (1 - 1) does not
-        // bring it back.
+        // A slowPercent of exactly 1 has dropped the speed to 0 in SlowDown, and dividing 0 by
+        // (1 - 1) here does not bring it back.
         moveSpeed /= (1f - slowPercent);
     }
 

@@ -27,7 +27,7 @@ public class EnemyControl9 : EnemyControl
     }
 
     /// <summary>
-    /// Same search as the other ranged enemies: layer 10 only, a matching type flag, health above
+    /// Same search as EnemyControl6: layer 10 only, a matching type flag, health above
     /// 0, and within attack range.
     /// </summary>
     bool FindTargetObject()

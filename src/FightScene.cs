@@ -298,7 +298,7 @@ public class FightScene : UIScene
 				}
 				List<BuffDebuff> sBuffs = new List<BuffDebuff>();
 				sBuffs.Add(new BuffDebuffItem1(6f));
-				// A zero-damage hit used only to apply the 6-second slow debuff, credited to the
+				// A zero-damage hit used only to apply the 6-second freeze debuff, credited to the
 				// player.
 				goCombat.BeHitted(this.playerCombat.gameObject, 0, DamageType.Physics, sBuffs);
 			}

@@ -31,8 +31,7 @@ public class MinBingControl1:MinBingControl
             //双倍的伤害
             if (Random.value <= 0.3)
             {
-                // Damage is doubled only for this Hit call and halved right after; with odd
-                // integer values the halving could round down.
+                // Damage is doubled only for this Hit call and halved right after.
                 combat.AttackMin = 2 * combat.AttackMin;
                 combat.AttackMax = 2 * combat.AttackMax;
 

@@ -13,7 +13,7 @@ public class MinBingControl2:MinBingControl
     }
 
     /// <summary>
-    /// A dodge adds 40 to both attack bounds until the soldier is next hit.
+    /// A dodge adds 40 to both attack bounds until the soldier's next attack.
     /// </summary>
     private void dodgeCb(GameObject sender, GameObject attacker)
     {

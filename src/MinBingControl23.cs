@@ -23,8 +23,8 @@ public class MinBingControl23:MinBingControl
             healthTimeCounter += Time.deltaTime;
         }
 
-        // Heals 50 whenever health drops below 70, at most once every 15 s by default, with no cap
-        // at the maximum.
+        // Heals 50 whenever health drops below 70, at most once every 15 s by default; the Health
+        // setter caps it at the maximum.
         if (combat.Health < 70 && healthTimeCounter >= healthSelfCD)
         {
             combat.Health += healthSelfValue;

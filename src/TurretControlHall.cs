@@ -207,7 +207,7 @@ public class TurretControlHall : TurretControl
         {
             con.SetConstratedPoint(final, true);
             con.MoveOri = gameObject.transform.position;
-            // Example: with range 5 the soldier may roam up to 6.5 units from the tower.
+            // Example: with range 5, MoveRange is 6.5, so a chase is given up beyond 9.5 units from the tower.
             con.MoveRange = range + 1.5f;// minBing和自身的大概安全距离（直径）为1
         }
     }
