@@ -547,10 +547,24 @@ public class TurretControl : MonoBehaviour, IAddRange, IAddAttack, ITrap, IPoint
     /// <param name="percent">Percent.</param>
     public void AddAttackPercentDone(float percent)
     {
-        // Rounded up, since AddAttackPercent truncated the bonus: 10 + 25% is 12, and 12 / 1.25
-        // is 9.6, which gives back 10.
-        attackMin = Mathf.CeilToInt(attackMin / (1 + percent));
-        attackMax = Mathf.CeilToInt(attackMax / (1 + percent));
+        attackMin = AttackBeforePercent(attackMin, percent);
+        attackMax = AttackBeforePercent(attackMax, percent);
+    }
+
+    /// <summary>
+    /// The attack that AddAttackPercent turned into attack. Rounded up, since AddAttackPercent
+    /// truncated the bonus: 10 + 25% is 12, and 12 / 1.25 is 9.6, which gives back 10. Float
+    /// rounding can leave the quotient a hair above the old attack (30 + 30% is 39, and 39 / 1.3
+    /// comes out just over 30), so the forward step decides between the two.
+    /// </summary>
+    private static int AttackBeforePercent(int attack, float percent)
+    {
+        int before = Mathf.CeilToInt(attack / (1 + percent));
+        if (before + (int)(before * percent) > attack)
+        {
+            before--;
+        }
+        return before;
     }
 
     public void Trap()

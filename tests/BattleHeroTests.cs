@@ -499,19 +499,21 @@ public class BattleHeroTests
         BattleHost.Battle b = Battle(m => MyUtility.GetTowerByID(1).AddComponent<EffectControl>());
         b.DragTower(b.TowerSlots[0], b.TurretBase);
         TurretControl t = UnityEngine.Object.FindObjectOfType<TurretControl>();
-        t.attackMax = 14;   // 14 + 20% is 16, and taking the 20% off must give 14 back
+        // 14 + 30% is 18 and 30 + 30% is 39; taking the 30% off must give 14 and 30 back.
+        t.attackMin = 14;
+        t.attackMax = 30;
         int min = t.attackMin, max = t.attackMax;
         float range = t.attackDistance;
 
         // Tower 16's aura: range and attack by percent, refreshed while it lasts.
-        Send(t.gameObject, Internal("BuffDebuff16", 0.5f, 0.2f, 1f));
+        Send(t.gameObject, Internal("BuffDebuff16", 0.5f, 0.3f, 1f));
         Assert.Equal(range * 1.5f, t.attackDistance, 4);
-        Assert.Equal(min + (int)(min * 0.2f), t.attackMin);
-        Assert.Equal(max + (int)(max * 0.2f), t.attackMax);
+        Assert.Equal(min + (int)(min * 0.3f), t.attackMin);
+        Assert.Equal(max + (int)(max * 0.3f), t.attackMax);
         Host.Run(0.6f);
-        Send(t.gameObject, Internal("BuffDebuff16", 0.5f, 0.2f, 1f));
+        Send(t.gameObject, Internal("BuffDebuff16", 0.5f, 0.3f, 1f));
         Host.Run(0.6f);
-        Assert.Equal(min + (int)(min * 0.2f), t.attackMin);
+        Assert.Equal(min + (int)(min * 0.3f), t.attackMin);
         Host.Run(0.5f);
         Assert.Equal(range, t.attackDistance, 4);
         Assert.Equal(min, t.attackMin);
