@@ -237,8 +237,7 @@ public class Combat : MonoBehaviour
     {
         // Starting at attackSpeed lets the first attack happen at once.
         CurrAttackDeltaTime = attackSpeed;
-        GameObject cameraObject = GameObject.FindGameObjectWithTag("MainCamera");
-        cam = cameraObject.GetComponent<Camera>();
+        cam = GameObject.FindGameObjectWithTag("MainCamera").GetComponent<Camera>();
         selfCollider = this.gameObject.GetComponent("BoxCollider") as BoxCollider;
 
         canvas = GameObject.Find("Canvas").GetComponent<Canvas>();

@@ -255,8 +255,7 @@ public class PlayerControl : Pathfinding2D, IDotDamage, ITrap, IStun
 
 	void Awake()
 	{
-		GameObject cameraObj = GameObject.FindGameObjectWithTag("MainCamera");
-		cam = cameraObj.GetComponent<Camera>();
+		cam = GameObject.FindGameObjectWithTag("MainCamera").GetComponent<Camera>();
 		spine = GetComponent("SkeletonAnimation") as Spine.Unity.SkeletonAnimation;
 		combat = GetComponent("Combat") as Combat;
 		// The callback is registered in Awake so a death during the first frame still reaches
@@ -280,8 +279,7 @@ public class PlayerControl : Pathfinding2D, IDotDamage, ITrap, IStun
 			s.Start(this);
 		}
 		// 找到关卡管理者
-		GameObject levelManagerObj = GameObject.FindWithTag("LevelManager");
-		levelManager = levelManagerObj.GetComponent<LevelManager>();
+		levelManager = GameObject.FindWithTag("LevelManager").GetComponent<LevelManager>();
 		if (levelManager.endPoints != null && levelManager.endPoints.Length > 0)
 		{
 			// The hero spawns at the first end point, which the level must define for this to
